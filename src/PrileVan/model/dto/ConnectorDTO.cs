@@ -1,0 +1,89 @@
+using System;
+
+namespace PrileVan.model.dto
+{
+	class ConnectorDTO
+    {
+		public int Connector_ID { get; set; }
+		public String Name { get; set; }
+		public String Direction { get; set; }
+		public String Notes { get; set; }
+		public String Connector_Type { get; set; }
+		public String SubType { get; set; }
+		public String SourceCard { get; set; }
+		public String SourceAccess { get; set; }
+		public String SourceElement { get; set; }
+		public String DestCard { get; set; }
+		public String DestAccess { get; set; }
+		public String DestElement { get; set; }
+		public String SourceRole { get; set; }
+		public String SourceRoleType { get; set; }
+		public String SourceRoleNote { get; set; }
+		public String SourceContainment { get; set; }
+		public int SourceIsAggregate { get; set; }
+		public int SourceIsOrdered { get; set; }
+		public String SourceQualifier { get; set; }
+		public String DestRole { get; set; }
+		public String DestRoleType { get; set; }
+		public String DestRoleNote { get; set; }
+		public String DestContainment { get; set; }
+		public Nullable<int> DestIsAggregate { get; set; }
+		public Nullable<int> DestIsOrdered { get; set; }
+		public String DestQualifier { get; set; }
+		public Nullable<int> Start_Object_ID { get; set; }
+		public Nullable<int> End_Object_ID { get; set; }
+		public String Top_Start_Label { get; set; }
+		public String Top_Mid_Label { get; set; }
+		public String Top_End_Label { get; set; }
+		public String Btm_Start_Label { get; set; }
+		public String Btm_Mid_Label { get; set; }
+		public String Btm_End_Label { get; set; }
+		public Nullable<int> Start_Edge { get; set; }
+		public Nullable<int> End_Edge { get; set; }
+		public Nullable<int> PtStartX { get; set; }
+		public Nullable<int> PtStartY { get; set; }
+		public Nullable<int> PtEndX { get; set; }
+		public Nullable<int> PtEndY { get; set; }
+		public Nullable<int> SeqNo { get; set; }
+		public Nullable<int> HeadStyle { get; set; }
+		public Nullable<int> LineStyle { get; set; }
+		public Nullable<int> RouteStyle { get; set; }
+		public Nullable<int> IsBold { get; set; }
+		public Nullable<int> LineColor { get; set; }
+		public String Stereotype { get; set; }
+		public String VirtualInheritance { get; set; }
+		public String LinkAccess { get; set; }
+		public String PDATA1 { get; set; }
+		public String PDATA2 { get; set; }
+		public String PDATA3 { get; set; }
+		public String PDATA4 { get; set; }
+		public String PDATA5 { get; set; }
+		public Nullable<int> DiagramID { get; set; }
+		public String ea_guid { get; set; }
+		public String SourceConstraint { get; set; }
+		public String DestConstraint { get; set; }
+		public int SourceIsNavigable { get; set; }
+		public int DestIsNavigable { get; set; }
+		public int IsRoot { get; set; }
+		public int IsLeaf { get; set; }
+		public int IsSpec { get; set; }
+		public String SourceChangeable { get; set; }
+		public String DestChangeable { get; set; }
+		public String SourceTS { get; set; }
+		public String DestTS { get; set; }
+		public String StateFlags { get; set; }
+		public String ActionFlags { get; set; }
+		public int IsSignal { get; set; }
+		public int IsStimulus { get; set; }
+		public String DispatchAction { get; set; }
+		public Nullable<int> Target2 { get; set; }
+		public String StyleEx { get; set; }
+		public String SourceStereotype { get; set; }
+		public String DestStereotype { get; set; }
+		public String SourceStyle { get; set; }
+		public String DestStyle { get; set; }
+		public String EventFlags { get; set; }
+		public String Start_ea_guid { get; set; }
+		public String End_ea_guid { get; set; }
+	}
+}
