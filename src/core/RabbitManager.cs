@@ -6,9 +6,7 @@ using RabbitMQ.Client.Exceptions;
 using System.Security.Authentication;
 using System.Data.SqlClient;
 using System.Data;
-using PrileVan.view;
 using System.Security.Policy;
-using PrileVan.utils;
 
 namespace PrileVan.core
 {

@@ -70,8 +70,8 @@ namespace PrileVan.modules
 
                         if (moduleName == "PrileVan")
                         {
-                            string zipLogsPath = cm.INSTALLATION_PATH + "\\tmp\\" + logsName;
-                            string filePath = cm.INSTALLATION_PATH + "\\logs";
+                            string zipLogsPath = Path.Combine(cm.INSTALLATION_PATH, "tmp", logsName);
+                            string filePath = Path.Combine(cm.INSTALLATION_PATH, "logs");
                             byte[] byteFileZip = ZipPreparationDB(filePath, zipLogsPath);
                             SetElementsLogPuller(listElements[i], byteFileZip, logsName, connection);
                         }

@@ -139,13 +139,13 @@ namespace PrileVan.core
         public ConfigManager()
         {
             // first we open the default unlocked log in case we have an early error
-            defaultLogFile =  System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + @"\" + defaultLogFile;
+            defaultLogFile = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop), defaultLogFile);
             INSTALLATION_PATH = System.AppDomain.CurrentDomain.BaseDirectory;
-            ConfigFile = INSTALLATION_PATH + @"\arquehub.config";
-            tmpPath = INSTALLATION_PATH + @"\tmp\";
+            ConfigFile = Path.Combine(INSTALLATION_PATH, "arquehub.config");
+            tmpPath = Path.Combine(INSTALLATION_PATH, "tmp") + Path.DirectorySeparatorChar;
 
             OpenConfigFile();
-            logger = new Logger(INSTALLATION_PATH + @"\logs\", DELETE_OLDER_THAN_DAYS, VERSION, LOGGER_LEVEL);
+            logger = new Logger(Path.Combine(INSTALLATION_PATH, "logs") + Path.DirectorySeparatorChar, DELETE_OLDER_THAN_DAYS, VERSION, LOGGER_LEVEL);
             logger.log("DEBUG", "ConfigManager initialized successfully", 0);
 
         }

@@ -1,5 +1,6 @@
 using PrileVan.core;
 using PrileVan.model;
+using RabbitMQ.Client;
 using System;
 using System.Data;
 using System.Text;

@@ -67,6 +67,7 @@ namespace PrileVan.model.dto
 		public int IsRoot { get; set; }
 		public int IsLeaf { get; set; }
 		public int IsSpec { get; set; }
+		public String PDATA { get; set; }
 		public String SourceChangeable { get; set; }
 		public String DestChangeable { get; set; }
 		public String SourceTS { get; set; }
