@@ -395,7 +395,7 @@ INSERT INTO t_object(
                 }
                 dr.Close();
                 cm.logger.log("DEBUG", "GetEAPackageByGuid: Close datareader", 0);
-                return package;
+                return package.ea_guid != null ? package : null;
             }
             catch (Exception ex)
             {
@@ -1518,7 +1518,7 @@ var params1 = new Dictionary<string, object>
                 cm.logger.log("DEBUG", "GetPackageDTOByGuid: Close datareader", 0);
 
                 cm.logger.log("DEBUG", "GetPackageDTOByGuid: Package with guid: " + guid + " was found", 0);
-                return package;
+                return package.ea_guid != null ? package : null;
             }
             catch (Exception ex)
             {
