@@ -23,7 +23,7 @@ su postgres -c "psql -tAc \"SELECT 1 FROM pg_roles WHERE rolname = 'ea'\"" | gre
 PGPASSWORD=ea psql -q -h 127.0.0.1 -U ea ea -c "SELECT 1 FROM t_object LIMIT 1" >/dev/null 2>&1 || PGPASSWORD=ea psql -q -h 127.0.0.1 -U ea ea -f db/postgresql/schema.sql
 
 # local mailboxes for the email job (exim4 delivers to /var/mail/USER)
-for user in to1 to2 cc1 bcc1; do id "$user" >/dev/null 2>&1 || useradd -M -s /usr/sbin/nologin "$user"; done
+for user in to1 to2 cc1 bcc1; do id "$user" >/dev/null 2>&1 || useradd -m -s /usr/sbin/nologin "$user"; done
 
 dotnet build -v q stubs/OslcServer
 dotnet build -v q tests/PrileVan.Tests

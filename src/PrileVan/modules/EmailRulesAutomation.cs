@@ -53,7 +53,7 @@ namespace PrileVan.modules
 					}
 					if (newEmail.FromName == null)
 					{
-						newEmail.FromName = cm.EMAIL_FROM;
+						newEmail.FromName = cm.NAME_FROM;
 					}
 
 					//Delete previous temporal files
