@@ -352,6 +352,13 @@ namespace PrileVan.modules
                 parameters.Add("@Name", traceabilityElement.NameConnector);
             }
 
+            if (traceabilityElement.NotesConnector != null)
+            {
+                query1 += ",Notes";
+                valueSQL += ",@Notes";
+                parameters.Add("@Notes", traceabilityElement.NotesConnector);
+            }
+
             if (traceabilityElement.StereotypeConnector != null)
             {
                 query1 += ",Stereotype";
