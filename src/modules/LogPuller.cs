@@ -629,8 +629,8 @@ namespace PrileVan.modules
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters.Add("@name", logName);
             parameters.Add("@packageID", element.PackageID.ToString());
-            parameters.Add("@createdDate", creatDate.ToString());
-            parameters.Add("@modifiedDate", creatDate.ToString());
+            parameters.Add("@createdDate", creatDate);
+            parameters.Add("@modifiedDate", creatDate);
             parameters.Add("@ea_guid", newGuid);
             parameters.Add("@parentID", element.ObjectID);
             dbm.ExecuteNonQueryWithParams(connection, query, parameters);
@@ -672,7 +672,7 @@ namespace PrileVan.modules
             insertParameters.Add("@docID", ea_guid);
             insertParameters.Add("@docName", logName);
             insertParameters.Add("@elementID", elementId);
-            insertParameters.Add("@docDate", creatDate.ToString());
+            insertParameters.Add("@docDate", creatDate);
             Dictionary<string, object> updateParameters = new Dictionary<string, object>();
             updateParameters.Add("@ea_guid", elementId);
 
