@@ -36,7 +36,7 @@ case "${1:-test}" in
   test)
     cd tests/PrileVan.Tests/bin/Debug/net48
     set +e
-    mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe PrileVan.Tests.dll -noshadow | tee /tmp/xunit.out
+    mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe PrileVan.Tests.dll -noshadow | tee /tmp/xunit.out
     status=${PIPESTATUS[0]}
     awk '/Total:/ { gsub(",", ""); print "tests: " $3 - $5 - $7 - $9 " passed, " $5 + $7 " failed" }' /tmp/xunit.out
     exit "$status" ;;
