@@ -24,7 +24,7 @@ namespace PrileVan.Tests
         static readonly string Shipped = File.ReadAllText(Path.Combine(Dir, "arquehub.config"));
         public static readonly string[] Engines = { "MYSQL", "POSTGRESQL", "ORACLE" };
         public readonly string Engine;
-        readonly PrileVanService service = new PrileVanService();
+        public readonly PrileVanService Running = new PrileVanService();
 
         public Service(string engine = "MYSQL", params string[] settings)
         {
@@ -40,14 +40,14 @@ namespace PrileVan.Tests
             }
             File.WriteAllText(Path.Combine(Dir, "arquehub.config"), config);
             Log.Mark();
-            service.OnDebug();
+            Running.OnDebug();
         }
 
-        public object Field(string name) => typeof(PrileVanService).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+        public object Field(string name) => typeof(PrileVanService).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Running);
 
         public void Dispose()
         {
-            typeof(PrileVanService).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, null);
+            typeof(PrileVanService).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Running, null);
             File.WriteAllText(Path.Combine(Dir, "arquehub.config"), Shipped);
         }
 

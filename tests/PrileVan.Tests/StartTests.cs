@@ -31,5 +31,25 @@ namespace PrileVan.Tests
             }
             Assert.False(connection.IsOpen);
         }
+
+        [Fact]
+        public void TimersReloadTheSettingsAndDeleteOldLogs()
+        {
+            string old = Path.Combine(Service.Dir, "logs", "old.log");
+            using (Service service = new Service())
+            {
+                File.WriteAllText(Path.Combine(Service.Dir, "arquehub.config"), File.ReadAllText(Path.Combine(Service.Dir, "arquehub.config")).Replace("NAME_FROM = PrileVan Engine", "NAME_FROM = Reloaded"));
+                File.WriteAllText(old, "old");
+                File.SetCreationTime(old, System.DateTime.Now.AddDays(-31));
+                File.SetLastWriteTime(old, System.DateTime.Now.AddDays(-31));
+                foreach (string timer in new[] { "TimerManager", "TimerLog" })
+                {
+                    typeof(PrileVanService).GetMethod(timer, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service.Running, new object[] { null, null });
+                }
+                Assert.Equal("Reloaded", ((ConfigManager)service.Field("cm")).NAME_FROM);
+                Assert.False(File.Exists(old));
+                Assert.NotEmpty(Directory.GetFiles(Path.Combine(Service.Dir, "logs")));
+            }
+        }
     }
 }
