@@ -595,10 +595,9 @@ namespace PrileVan.modules
             try
             {
                 byte[] zipFileOutput = MakesZipFromZip(zipFileInput);
-                string binContent = "0x" + ToHex(zipFileOutput);
 
                 string newEaGuid = CreateArtifactElementInEADB(connection, eAElement, logName);
-                SetArtifactInDocument(binContent, connection, logName, newEaGuid);
+                SetArtifactInDocument(zipFileOutput, connection, logName, newEaGuid);
                 cm.logger.log("INFO", "SetElementsLogPuller - Logs elements created in element: " + eAElement.ea_guid);
                 ChangeLogPullerState(eAElement.ea_guid, connection);
 
@@ -628,7 +627,7 @@ namespace PrileVan.modules
                 ", NULL ,'1','ExtDoc=1;',-1,-1,-1,-1,@createdDate,@modifiedDate,'Proposed','0','Java','1.0','Public',0,@ea_guid,@parentID)";
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters.Add("@name", logName);
-            parameters.Add("@packageID", element.PackageID.ToString());
+            parameters.Add("@packageID", element.PackageID);
             parameters.Add("@createdDate", creatDate);
             parameters.Add("@modifiedDate", creatDate);
             parameters.Add("@ea_guid", newGuid);
@@ -641,7 +640,7 @@ namespace PrileVan.modules
             return newGuid;
         }
 
-        private void SetArtifactInDocument(string binContent, IDbConnection connection, string logName, string newEaGuid)
+        private void SetArtifactInDocument(byte[] binContent, IDbConnection connection, string logName, string newEaGuid)
         {
             cm.logger.log("DEBUG", " start SetArtifactInDocument");
 
@@ -657,15 +656,15 @@ namespace PrileVan.modules
 
             string version = "1";
 
-            int numBytes = (binContent.Length - 2) / 2;
+            int numBytes = binContent.Length;
 
             int sqnNumber = 0;
 
             DateTime creatDate = DateTime.Now;
 
 
-            string queryInsert = "INSERT t_document (DocID,DocName,ElementID,ElementType,BinContent,DocType,Author,Version,IsActive,Sequence,DocDate) VALUES (@docID,@docName,@elementID,'" + elementType +
-                "'," + binContent + ",'" + docType + "','" + author + "','" + version + "'," + numBytes.ToString() + "," + sqnNumber.ToString() + ",@docDate)";
+            string queryInsert = "INSERT INTO t_document (DocID,DocName,ElementID,ElementType,BinContent,DocType,Author,Version,IsActive,Sequence,DocDate) VALUES (@docID,@docName,@elementID,'" + elementType +
+                "',@binContent,'" + docType + "','" + author + "','" + version + "'," + numBytes.ToString() + "," + sqnNumber.ToString() + ",@docDate)";
             string queryUpdate = "UPDATE t_object SET Style = 'ExtDoc=1;' WHERE ea_guid = @ea_guid";
 
             Dictionary<string, object> insertParameters = new Dictionary<string, object>();
@@ -673,6 +672,7 @@ namespace PrileVan.modules
             insertParameters.Add("@docName", logName);
             insertParameters.Add("@elementID", elementId);
             insertParameters.Add("@docDate", creatDate);
+            insertParameters.Add("@binContent", binContent);
             Dictionary<string, object> updateParameters = new Dictionary<string, object>();
             updateParameters.Add("@ea_guid", elementId);
 

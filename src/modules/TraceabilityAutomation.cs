@@ -419,7 +419,7 @@ namespace PrileVan.modules
             string mySQLQuery = "INSERT INTO t_connectortag(ElementID,Property, VALUE, ea_guid) VALUES(@elementID, @property, @value, @ea_guid)";
             Dictionary<string, object> parameters = new Dictionary<string, object>
             {
-                { "@elementID", connectorID },
+                { "@elementID", int.Parse(connectorID) },
                 { "@property", tagValue.Tag ?? "" },
                 { "@value", " " + tagValue.Value },
                 { "@ea_guid", "{" + Guid.NewGuid().ToString("D").ToUpper() + "}" }

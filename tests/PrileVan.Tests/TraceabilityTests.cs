@@ -41,20 +41,24 @@ namespace PrileVan.Tests
             Assert.Equal(121, Db.Scalar("MYSQL", "SELECT Package_ID FROM t_object WHERE Object_ID = 1004"));
         }
 
-        [Fact]
-        public void ExistingConnectorIsNotDuplicatedAndItsExistingTagIsUpdated()
+        [Theory]
+        [InlineData("MYSQL")]
+        [InlineData("POSTGRESQL")]
+        [InlineData("ORACLE")]
+        public void ExistingConnectorIsNotDuplicatedAndItsExistingTagIsUpdated(string engine)
         {
-            Db.Reset("MYSQL");
-            Db.Exec("MYSQL", Model);
-            using (new Service())
+            Db.Reset(engine);
+            Db.Exec(engine, Model);
+            using (new Service(engine))
             {
                 Bus.Publish("PrileVan_Traceability", Connector("{\"Tag\":\"weight\",\"Value\":\"1\"}"));
+                Service.Until(() => " 1".Equals(Db.Scalar(engine, "SELECT VALUE FROM t_connectortag WHERE Property = 'weight'")), "the new connector's tag");
                 Bus.Publish("PrileVan_Traceability", Connector("{\"Tag\":\"weight\",\"Value\":\"2\"},{\"Tag\":\"color\",\"Value\":\"red\"}"));
-                Service.Until(() => Db.Rows("MYSQL", "SELECT 1 FROM t_connectortag WHERE Property = 'color'").Count == 1, "the second message");
+                Service.Until(() => Db.Rows(engine, "SELECT 1 FROM t_connectortag WHERE Property = 'color'").Count == 1, "the second message");
             }
-            Assert.Equal(1L, Db.Scalar("MYSQL", "SELECT COUNT(*) FROM t_connector"));
-            Assert.Equal(new object[] { "2", "red" }, new[] { Db.Scalar("MYSQL", "SELECT VALUE FROM t_connectortag WHERE Property = 'weight'"), Db.Scalar("MYSQL", "SELECT VALUE FROM t_connectortag WHERE Property = 'color'") });
-            Assert.Equal(2L, Db.Scalar("MYSQL", "SELECT COUNT(*) FROM t_connectortag"));
+            Assert.Equal(1L, Db.Scalar(engine, "SELECT COUNT(*) FROM t_connector"));
+            Assert.Equal(new object[] { "2", "red" }, new[] { Db.Scalar(engine, "SELECT VALUE FROM t_connectortag WHERE Property = 'weight'"), Db.Scalar(engine, "SELECT VALUE FROM t_connectortag WHERE Property = 'color'") });
+            Assert.Equal(2L, Db.Scalar(engine, "SELECT COUNT(*) FROM t_connectortag"));
         }
     }
 }
