@@ -28,9 +28,10 @@ for user in to1 to2 cc1 bcc1; do id "$user" >/dev/null 2>&1 || useradd -m -s /us
 dotnet build -v q stubs/OslcServer
 dotnet build -v q tests/PrileVan.Tests
 
-# the OSLC stand-in on 127.0.0.1:8089, user admin/admin, as EA_API_ENDPOINT in src/arquehub.config says
+# the OSLC stand-in on 127.0.0.1:8089, user admin/admin, as EA_API_ENDPOINT in src/arquehub.config says, on the service's repository
+setting() { sed -n "s/^$1 = //p" src/arquehub.config; }
 pkill -f OslcServer.exe || true
-nohup mono stubs/OslcServer/bin/Debug/net48/OslcServer.exe 8089 admin admin "Server=127.0.0.1;Port=3306;Database=ea;Uid=ea;Pwd=ea;SslMode=None" > /tmp/oslc-stand-in.log 2>&1 &
+nohup mono stubs/OslcServer/bin/Debug/net48/OslcServer.exe 8089 admin admin "$(setting DB_SQL_ENGINE)" "$(setting DB_CONNECTION_STRING)" > /tmp/oslc-stand-in.log 2>&1 &
 
 case "${1:-test}" in
   test)

@@ -1,8 +1,9 @@
 // Stand-in for the OSLC API of EA's Pro Cloud Server: a small HttpListener server on 127.0.0.1 that answers
 // what PrileVan's OSLCManager sends (login, query, logout, element creation, diagram image) on an EA repository
-// in MySQL/MariaDB. Usage: mono OslcServer.exe PORT USER PASSWORD "MYSQL CONNECTION STRING"
+// in MySQL/MariaDB or PostgreSQL (ORACLE runs on PostgreSQL here). Usage: mono OslcServer.exe PORT USER PASSWORD ENGINE "CONNECTION STRING"
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -11,6 +12,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using MySql.Data.MySqlClient;
+using Npgsql;
 
 namespace OslcServer
 {
@@ -22,13 +24,14 @@ namespace OslcServer
         static readonly XNamespace ss = "http://www.sparxsystems.com.au/oslc_am#";
         static readonly XNamespace oslc_am = "http://open-services.net/ns/am#";
         static readonly HashSet<string> tokens = new HashSet<string>();
-        static string user, password, connectionString;
+        static string user, password, engine, connectionString;
 
         static void Main(string[] args)
         {
             user = args[1];
             password = args[2];
-            connectionString = args[3];
+            engine = args[3];
+            connectionString = args[4];
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + args[0] + "/");
             listener.Start();
@@ -121,10 +124,9 @@ namespace OslcServer
         static List<XElement> Members()
         {
             List<XElement> members = new List<XElement>();
-            using (MySqlConnection connection = new MySqlConnection(connectionString))
+            using (DbConnection connection = Open())
             {
-                connection.Open();
-                MySqlDataReader reader = new MySqlCommand("SELECT Name, Object_Type, ea_guid FROM t_object", connection).ExecuteReader();
+                DbDataReader reader = Command(connection, "SELECT Name, Object_Type, ea_guid FROM t_object").ExecuteReader();
                 while (reader.Read())
                 {
                     members.Add(new XElement(oslc_am + "Resource", new XElement(dcterms + "title", reader[0] as string),
@@ -138,27 +140,41 @@ namespace OslcServer
         static string CreateElement(string title, string type, string packageGuid)
         {
             Match match = Regex.Match(type ?? "", @"^(?:.*::)?([^:(]*)\((?:.*::)?([^)]*)\)$");
-            using (MySqlConnection connection = new MySqlConnection(connectionString))
+            using (DbConnection connection = Open())
             {
-                connection.Open();
-                MySqlCommand find = new MySqlCommand("SELECT Package_ID FROM t_package WHERE ea_guid = @guid", connection);
-                find.Parameters.AddWithValue("@guid", packageGuid);
-                object packageId = find.ExecuteScalar();
+                object packageId = Command(connection, "SELECT Package_ID FROM t_package WHERE ea_guid = @guid", "@guid", packageGuid).ExecuteScalar();
                 if (packageId == null)
                 {
                     return null;
                 }
                 string guid = "{" + Guid.NewGuid().ToString("D").ToUpper() + "}";
-                MySqlCommand insert = new MySqlCommand("INSERT INTO t_object (Object_Type, Name, Stereotype, Package_ID, ea_guid, CreatedDate, ModifiedDate) " +
-                    "VALUES (@type, @name, @stereotype, @package, @guid, NOW(), NOW())", connection);
-                insert.Parameters.AddWithValue("@type", match.Success ? match.Groups[2].Value : type);
-                insert.Parameters.AddWithValue("@name", title);
-                insert.Parameters.AddWithValue("@stereotype", match.Success && match.Groups[1].Value != "" ? match.Groups[1].Value : null);
-                insert.Parameters.AddWithValue("@package", packageId);
-                insert.Parameters.AddWithValue("@guid", guid);
-                insert.ExecuteNonQuery();
+                Command(connection, "INSERT INTO t_object (Object_Type, Name, Stereotype, Package_ID, ea_guid, CreatedDate, ModifiedDate) " +
+                    "VALUES (@type, @name, @stereotype, @package, @guid, NOW(), NOW())", "@type", match.Success ? match.Groups[2].Value : type, "@name", title,
+                    "@stereotype", match.Success && match.Groups[1].Value != "" ? match.Groups[1].Value : null, "@package", packageId, "@guid", guid).ExecuteNonQuery();
                 return guid;
             }
+        }
+
+        static DbConnection Open()
+        {
+            DbConnection connection = engine == "MYSQL" ? (DbConnection)new MySqlConnection(connectionString) : new NpgsqlConnection(connectionString);
+            connection.Open();
+            return connection;
+        }
+
+        // a command with its parameters given as name, value, name, value...
+        static DbCommand Command(DbConnection connection, string sql, params object[] parameters)
+        {
+            DbCommand command = connection.CreateCommand();
+            command.CommandText = sql;
+            for (int i = 0; i < parameters.Length; i += 2)
+            {
+                DbParameter parameter = command.CreateParameter();
+                parameter.ParameterName = (string)parameters[i];
+                parameter.Value = parameters[i + 1] ?? DBNull.Value;
+                command.Parameters.Add(parameter);
+            }
+            return command;
         }
 
         static string BlankPng()

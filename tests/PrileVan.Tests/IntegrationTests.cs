@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Net;
 using PrileVan.core;
 using Xunit;
@@ -10,26 +12,41 @@ namespace PrileVan.Tests
             "{\"Name\":\"" + name + "\",\"Type\":\"Requirement\",\"Stereotype\":\"Profile::Device\",\"PackageGUID\":\"" + package + "\",\"Alias\":\"" + name + "-alias\",\"Status\":\"Approved\"," +
             "\"AttributesToSync\":[\"Alias\",\"Status\"],\"TagValuesKey\":[\"Serial\"],\"TagValues\":[{\"Tag\":\"Serial\",\"Value\":\"S-" + name + "\"},{\"Tag\":\"Owner\",\"Value\":\"Ana\"}]}";
 
-        [Fact]
-        public void ElementIsFoundOrCreatedThroughOslcThenSyncedAndMovedToItsMainPackage()
+        // MYSQL uses the stand-in that run.sh starts on the shipped settings; the others get one on their repository
+        [Theory]
+        [InlineData("MYSQL")]
+        [InlineData("POSTGRESQL")]
+        [InlineData("ORACLE")]
+        public void ElementIsFoundOrCreatedThroughOslcThenSyncedAndMovedToItsMainPackage(string engine)
         {
-            Db.Reset("MYSQL");
-            Db.Exec("MYSQL",
+            Db.Reset(engine);
+            Db.Exec(engine,
                 "INSERT INTO t_package (Package_ID, Name, Parent_ID, ea_guid) VALUES (110, 'Main', 0, '{MAIN}'), (111, 'Other', 0, '{OTHER}')",
                 "INSERT INTO t_object (Object_ID, Object_Type, Name, Stereotype, Package_ID, ParentID, ea_guid) VALUES (901, 'Requirement', 'Pump', 'Device', 111, 5, '{PUMP}')",
                 "INSERT INTO t_objectproperties (Object_ID, Property, Value) VALUES (901, 'Serial', 'S-Pump')");
-            using (new Service())
+            string port = engine == "MYSQL" ? "8089" : "8090";
+            Process standIn = engine == "MYSQL" ? null : Process.Start("mono", "\"" + Path.Combine(Service.Dir, "..", "..", "..", "..", "..", "stubs", "OslcServer", "bin", "Debug", "net48", "OslcServer.exe") +
+                "\" 8090 admin admin " + engine + " \"" + Db.ConnectionString(engine) + "\"");
+            try
             {
-                Bus.Publish("PrileVan_Integration", Message("Lost", "{NO-SUCH-PACKAGE}"));
-                Bus.Publish("PrileVan_Integration", Message("Pump", "{MAIN}"));
-                Bus.Publish("PrileVan_Integration", Message("Valve", "{MAIN}"));
-                Service.Until(() => Db.Rows("MYSQL", "SELECT 1 FROM t_objectproperties p JOIN t_object o ON o.Object_ID = p.Object_ID WHERE o.Name = 'Valve' AND p.Property = 'Owner'").Count == 1, "the created element's tags");
+                Service.Until(() => Get(port, "qc", "") == HttpStatusCode.Unauthorized, "the OSLC stand-in");
+                using (new Service(engine, "EA_API_ENDPOINT = http://127.0.0.1:" + port))
+                {
+                    Bus.Publish("PrileVan_Integration", Message("Lost", "{NO-SUCH-PACKAGE}"));
+                    Bus.Publish("PrileVan_Integration", Message("Pump", "{MAIN}"));
+                    Bus.Publish("PrileVan_Integration", Message("Valve", "{MAIN}"));
+                    Service.Until(() => Db.Rows(engine, "SELECT 1 FROM t_objectproperties p JOIN t_object o ON o.Object_ID = p.Object_ID WHERE o.Name = 'Valve' AND p.Property = 'Owner'").Count == 1, "the created element's tags");
+                }
             }
-            Assert.Equal(new object[] { "Pump-alias", "Approved", 110, 0 }, Db.Rows("MYSQL", "SELECT Alias, Status, Package_ID, ParentID FROM t_object WHERE ea_guid = '{PUMP}'")[0]);
-            Assert.Equal("Ana", Db.Scalar("MYSQL", "SELECT Value FROM t_objectproperties WHERE Object_ID = 901 AND Property = 'Owner'"));
-            Assert.Equal(new object[] { "Requirement", "Device", "Valve-alias", "Approved", 110, "S-Valve" }, Db.Rows("MYSQL",
+            finally
+            {
+                standIn?.Kill();
+            }
+            Assert.Equal(new object[] { "Pump-alias", "Approved", 110, 0 }, Db.Rows(engine, "SELECT Alias, Status, Package_ID, ParentID FROM t_object WHERE ea_guid = '{PUMP}'")[0]);
+            Assert.Equal("Ana", Db.Scalar(engine, "SELECT Value FROM t_objectproperties WHERE Object_ID = 901 AND Property = 'Owner'"));
+            Assert.Equal(new object[] { "Requirement", "Device", "Valve-alias", "Approved", 110, "S-Valve" }, Db.Rows(engine,
                 "SELECT o.Object_Type, o.Stereotype, o.Alias, o.Status, o.Package_ID, p.Value FROM t_object o JOIN t_objectproperties p ON p.Object_ID = o.Object_ID AND p.Property = 'Serial' WHERE o.Name = 'Valve'")[0]);
-            Assert.Equal(2L, Db.Scalar("MYSQL", "SELECT COUNT(*) FROM t_object"));
+            Assert.Equal(2L, Db.Scalar(engine, "SELECT COUNT(*) FROM t_object"));
             Assert.Contains("The element received: Lost with stereotype: Profile::Device has not a \"Main package\"", Log.Text());
         }
 
@@ -42,27 +59,27 @@ namespace PrileVan.Tests
                 ConfigManager cm = (ConfigManager)service.Field("cm");
                 first = cm.OSLC_USER_IDENTIFIER;
                 Assert.False(string.IsNullOrEmpty(first));
-                Assert.Equal(HttpStatusCode.OK, Get("logout", first));
+                Assert.Equal(HttpStatusCode.OK, Get("8089", "logout", first));
                 Service.Until(() => cm.OSLC_USER_IDENTIFIER != first, "a new login");
                 second = cm.OSLC_USER_IDENTIFIER;
-                Assert.Equal(HttpStatusCode.OK, Get("qc", second));
+                Assert.Equal(HttpStatusCode.OK, Get("8089", "qc", second));
             }
             Assert.Contains("OSLC logout successfully", Log.Text());
-            Assert.Equal(HttpStatusCode.Unauthorized, Get("qc", second));
+            Assert.Equal(HttpStatusCode.Unauthorized, Get("8089", "qc", second));
         }
 
-        static HttpStatusCode Get(string call, string token)
+        static HttpStatusCode Get(string port, string call, string token)
         {
             try
             {
-                using (HttpWebResponse response = (HttpWebResponse)WebRequest.Create("http://127.0.0.1:8089/oslc/am/" + call + "/?useridentifier=" + token).GetResponse())
+                using (HttpWebResponse response = (HttpWebResponse)WebRequest.Create("http://127.0.0.1:" + port + "/oslc/am/" + call + "/?useridentifier=" + token).GetResponse())
                 {
                     return response.StatusCode;
                 }
             }
             catch (WebException e)
             {
-                return ((HttpWebResponse)e.Response).StatusCode;
+                return ((HttpWebResponse)e.Response)?.StatusCode ?? 0;
             }
         }
     }
