@@ -763,24 +763,6 @@ namespace PrileVan.modules
             return command.ExecuteReader();
         }
 
-        private static string ToHex(byte[] bytes)
-        {
-            char[] c = new char[bytes.Length * 2];
-
-            byte b;
-
-            for (int bx = 0, cx = 0; bx < bytes.Length; ++bx, ++cx)
-            {
-                b = (byte)(bytes[bx] >> 4);
-                c[cx] = (char)(b > 9 ? b + 0x37 + 0x20 : b + 0x30);
-
-                b = (byte)(bytes[bx] & 0x0F);
-                c[++cx] = (char)(b > 9 ? b + 0x37 + 0x20 : b + 0x30);
-            }
-
-            return new string(c);
-        }
-
         public static byte[] FromHex(string hex)
         {
             byte[] raw = new byte[hex.Length / 2];
