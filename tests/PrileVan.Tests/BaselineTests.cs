@@ -43,9 +43,7 @@ namespace PrileVan.Tests
             tables[table].Any(row => row.TryGetValue(column, out string v) && v == value);
 
         [Theory]
-        [InlineData("MYSQL")]
-        [InlineData("POSTGRESQL")]
-        [InlineData("ORACLE")]
+        [MemberData(nameof(Service.Engines), MemberType = typeof(Service))]
         public void PackageGuidBecomesZippedSnapshotWithItsVersion(string engine)
         {
             Db.Reset(engine);

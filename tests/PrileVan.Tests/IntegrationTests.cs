@@ -14,9 +14,7 @@ namespace PrileVan.Tests
 
         // MYSQL uses the stand-in that run.sh starts on the shipped settings; the others get one on their repository
         [Theory]
-        [InlineData("MYSQL")]
-        [InlineData("POSTGRESQL")]
-        [InlineData("ORACLE")]
+        [MemberData(nameof(Service.Engines), MemberType = typeof(Service))]
         public void ElementIsFoundOrCreatedThroughOslcThenSyncedAndMovedToItsMainPackage(string engine)
         {
             Db.Reset(engine);
@@ -25,7 +23,7 @@ namespace PrileVan.Tests
                 "INSERT INTO t_object (Object_ID, Object_Type, Name, Stereotype, Package_ID, ParentID, ea_guid) VALUES (901, 'Requirement', 'Pump', 'Device', 111, 5, '{PUMP}')",
                 "INSERT INTO t_objectproperties (Object_ID, Property, Value) VALUES (901, 'Serial', 'S-Pump')");
             string port = engine == "MYSQL" ? "8089" : "8090";
-            Process standIn = engine == "MYSQL" ? null : Process.Start("mono", "\"" + Path.Combine(Service.Dir, "..", "..", "..", "..", "..", "stubs", "OslcServer", "bin", "Debug", "net48", "OslcServer.exe") +
+            Process standIn = engine == "MYSQL" ? null : Process.Start("mono", "\"" + Path.Combine(Service.Root, "stubs", "OslcServer", "bin", "Debug", "net48", "OslcServer.exe") +
                 "\" 8090 admin admin " + engine + " \"" + Db.ConnectionString(engine) + "\"");
             try
             {

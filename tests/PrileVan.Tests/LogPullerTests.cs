@@ -37,9 +37,7 @@ namespace PrileVan.Tests
         static string PullNow(string engine, int element) => (string)Db.Scalar(engine, "SELECT Value FROM t_objectproperties WHERE Property = 'Pull log now' AND Object_ID = " + element);
 
         [Theory]
-        [InlineData("MYSQL")]
-        [InlineData("POSTGRESQL")]
-        [InlineData("ORACLE")]
+        [MemberData(nameof(Service.Engines), MemberType = typeof(Service))]
         public void TimerStoresTheServiceLogsUnderTheElementReplacesThemAndAsksOtherModules(string engine)
         {
             Model(engine);
@@ -65,9 +63,7 @@ namespace PrileVan.Tests
         }
 
         [Theory]
-        [InlineData("MYSQL")]
-        [InlineData("POSTGRESQL")]
-        [InlineData("ORACLE")]
+        [MemberData(nameof(Service.Engines), MemberType = typeof(Service))]
         public void ModuleLogsSentByMessageAreStoredUnderTheElement(string engine)
         {
             Model(engine);

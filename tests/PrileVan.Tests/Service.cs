@@ -22,7 +22,8 @@ namespace PrileVan.Tests
     {
         public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
         static readonly string Shipped = File.ReadAllText(Path.Combine(Dir, "arquehub.config"));
-        public static readonly string[] Engines = { "MYSQL", "POSTGRESQL", "ORACLE" };
+        public static readonly string Root = Path.Combine(Dir, "..", "..", "..", "..", "..");
+        public static readonly TheoryData<string> Engines = new TheoryData<string> { "MYSQL", "POSTGRESQL", "ORACLE" };
         public readonly string Engine;
         public readonly PrileVanService Running = new PrileVanService();
 
@@ -162,7 +163,7 @@ namespace PrileVan.Tests
         // empties every table of the shipped schema
         public static void Reset(string engine)
         {
-            string schema = System.IO.File.ReadAllText(Path.Combine(Service.Dir, "..", "..", "..", "..", "..", "db", "mysql", "schema.sql"));
+            string schema = System.IO.File.ReadAllText(Path.Combine(Service.Root, "db", "mysql", "schema.sql"));
             Exec(engine, Regex.Matches(schema, @"CREATE TABLE (\w+)").Cast<Match>().Select(m => "DELETE FROM " + m.Groups[1].Value).ToArray());
         }
     }

@@ -24,9 +24,7 @@ namespace PrileVan.Tests
             "\"PortRules\":[{\"StereotypeSource\":\"Source Attr\",\"StereotypeTarget\":\"Target Attr\"},{\"StereotypeSource\":\"Source Tag\",\"StereotypeTarget\":\"Target Tag\"}]}";
 
         [Theory]
-        [InlineData("MYSQL")]
-        [InlineData("POSTGRESQL")]
-        [InlineData("ORACLE")]
+        [MemberData(nameof(Service.Engines), MemberType = typeof(Service))]
         public void GetParametersSendsEachActiveConfigurationAndSetExecutionTimeWritesTheTag(string engine)
         {
             Db.Reset(engine);

@@ -42,9 +42,7 @@ namespace PrileVan.Tests
         }
 
         [Theory]
-        [InlineData("MYSQL")]
-        [InlineData("POSTGRESQL")]
-        [InlineData("ORACLE")]
+        [MemberData(nameof(Service.Engines), MemberType = typeof(Service))]
         public void ExistingConnectorIsNotDuplicatedAndItsExistingTagIsUpdated(string engine)
         {
             Db.Reset(engine);
