@@ -31,6 +31,7 @@ namespace PrileVan.Tests
                 "('{UA}', 'ana', 'Ana', 'Alves', 'Core'), ('{UB}', 'bob', 'Bob', 'Brown', 'Ops'), ('{UC}', 'carl', 'Carl', 'Cruz', 'Core')",
                 "('{UA}', '{GD}'), ('{UB}', '{GO}'), ('{UC}', '{GD}')");
             Sync("{\"EntraIdUsers\":[{\"Login\":\"ana\",\"FirstName\":\"Ana\",\"SurName\":\"Alves\",\"Department\":\"Platform\",\"Groups\":[\"Operations\"]}," +
+                "{\"Login\":\"dan\",\"FirstName\":\"Dan\",\"SurName\":\"Diaz\",\"Department\":\"" + new string('D', 60) + "\",\"Groups\":[]}," +
                 "{\"Login\":\"eve\",\"FirstName\":\"Eve\",\"SurName\":\"Evans\",\"Department\":\"QA\",\"Groups\":[\"Developers\",\"Ghosts\"]}]," +
                 "\"UserGroupsExceptions\":[],\"GroupExceptions\":{\"Exact\":[],\"Prefix\":[],\"Suffix\":[]},\"UserExceptions\":[\"carl\"]}", "do not exist in Enterprise Architect");
 
@@ -52,6 +53,15 @@ namespace PrileVan.Tests
                 "\"UserGroupsExceptions\":[{\"Login\":\"u2\",\"Group\":\"plain\"}],\"GroupExceptions\":{\"Exact\":[\"Exact\"],\"Prefix\":[\"Pre\"],\"Suffix\":[\"Suf\"]},\"UserExceptions\":[\"u3\"]}", "Start ExistEAGroups");
 
             Assert.Equal(new[] { "u1:Exact", "u1:PreTeam", "u1:TeamSuf", "u2:Exact", "u2:Plain", "u2:PreTeam", "u2:TeamSuf", "u3:Exact", "u3:Plain", "u3:PreTeam", "u3:TeamSuf" }, Memberships());
+        }
+
+        [Fact]
+        public void EmptyEntraIdListDeletesNoUserAndNoMembership()
+        {
+            Model("('{GD}', 'Developers')", "('{UA}', 'ana', 'Ana', 'Alves', 'Core'), ('{UB}', 'bob', 'Bob', 'Brown', 'Ops')", "('{UA}', '{GD}'), ('{UB}', '{GD}')");
+            Sync("{\"EntraIdUsers\":[],\"UserGroupsExceptions\":[],\"GroupExceptions\":{\"Exact\":[],\"Prefix\":[],\"Suffix\":[]},\"UserExceptions\":[]}", "Start ExistEAGroups");
+
+            Assert.Equal(new[] { "ana:Developers", "bob:Developers" }, Memberships());
         }
     }
 }

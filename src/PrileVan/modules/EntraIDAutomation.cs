@@ -96,7 +96,7 @@ namespace PrileVan.modules
                         }
                     }
 
-                    if (!groupsToProtect.ContainsKey(eaGroupName))
+                    if (!groupsToProtect.ContainsKey(eaGroupName) && entraIdUsers.Count > 0)
                     {
                         DeleteUsersFromGroup(entraIdElement, eaUsers, groupMembersLogin, eaGroups[eaGroupName], connection);
                     }
@@ -130,7 +130,15 @@ namespace PrileVan.modules
                             .Select(u => u.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).ToDictionary(p => p.Name, p => p.GetValue(u))) // Extrae propiedades y las convierte en un diccionario
                             .FirstOrDefault();
 
-                        userId = _ea.CreateUser(connection, parametros);
+                        try
+                        {
+                            userId = _ea.CreateUser(connection, parametros);
+                        }
+                        catch (Exception e)
+                        {
+                            _cm.logger.log("ERROR", "CreateEAUsersFromEntraID-Exceptions: " + e.Message + " | " + e.StackTrace + " [ " + e.GetType().ToString() + "]");
+                            continue;
+                        }
 
                         eaUsers.Add(userLogin, new SecUserDTO
                         {
@@ -299,7 +307,7 @@ namespace PrileVan.modules
                     .Where(kvp=>!entraIdSet.Contains(kvp.Value.UserLogin) && !globalUserExceptions.Contains(kvp.Value.UserLogin))
                     .ToDictionary(kvp=>kvp.Key, kvp => kvp.Value, StringComparer.OrdinalIgnoreCase);
 
-                if (orphanUsers.Count > 0)
+                if (orphanUsers.Count > 0 && entraIdSet.Count > 0)
                 {
                     _ea.DeleteEAUsersByUserLogin(orphanUsers, eaUsers, connection);
                 }
