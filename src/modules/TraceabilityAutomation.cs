@@ -182,6 +182,12 @@ namespace PrileVan.modules
                     targetObjectId = traceElement.TargetObjectId;
                 }
 
+                if (sourceObjectId == 0 || targetObjectId == 0)
+                {
+                    cm.logger.log("INFO", "MoveChildProcess: SourceObjectId or TargetObjectId not found. Element not moved", 0);
+                    return;
+                }
+
                 string query = @"
                         UPDATE t_object 
                         SET ParentID = @SourceID ,

@@ -27,6 +27,7 @@ namespace PrileVan.Tests
             using (new Service())
             {
                 Bus.Publish("PrileVan_Traceability", Connector("{\"Tag\":\"weight\",\"Value\":\"1\"}"));
+                Bus.Publish("PrileVan_Traceability", "{\"MoveChild\":true,\"SourceTagKey\":{\"Tag\":\"ReqId\",\"Value\":\"R9\"},\"TargetTagKey\":{\"Tag\":\"ReqId\",\"Value\":\"R2\"}}");
                 Bus.Publish("PrileVan_Traceability", "{\"MoveChild\":true,\"SourceTagKey\":{\"Tag\":\"ReqId\",\"Value\":\"R1\"},\"TargetTagKey\":{\"Tag\":\"ReqId\",\"Value\":\"R2\"}}");
                 Bus.Publish("PrileVan_Traceability", "{\"MoveElementToFolder\":true,\"SourceObjectId\":1003,\"TargetObjectId\":121}");
                 Service.Until(() => 121.Equals(Db.Scalar("MYSQL", "SELECT Package_ID FROM t_diagram WHERE Diagram_ID = 1101")), "the moves");
