@@ -30,8 +30,10 @@ namespace PrileVan.Tests
             Db.Reset(engine);
             Db.Exec(engine, Model);
             Bus.Purge("PrileVan_SyncDBQueue");
-            using (new Service(engine))
+            // a pool of one connection: the message that fails must give its connection back
+            using (new Service(engine, "DB_CONNECTION_STRING = " + Db.ConnectionString(engine) + ";Maximum Pool Size=1"))
             {
+                Bus.Publish("PrileVan_SyncProxy", "not parameters");
                 Bus.Publish("PrileVan_SyncProxy", SyncDB.Replace("Sync Config", "Nothing"));
                 Bus.Publish("PrileVan_SyncProxy", SyncDB);
                 Bus.Publish("PrileVan_SyncProxy", "{\"MessageType\":3,\"TagName\":\"LastRun\",\"TagValue\":\"2026-12-10 10:00\",\"ObjectID\":701}");

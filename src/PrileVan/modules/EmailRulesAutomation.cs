@@ -37,6 +37,7 @@ namespace PrileVan.modules
 		{
 			rbMQ.consumerEra.Received += (model, msj) =>
 			{
+				IDbConnection connection = null;
 				try
 				{
 					byte[] body = msj.Body.ToArray();
@@ -45,7 +46,7 @@ namespace PrileVan.modules
 					string messageBody = Encoding.UTF8.GetString(body);
 					cm.logger.log("DEBUG", "Email Message Object: " + messageBody, 0);
 					EmailMessage newEmail = JsonConvert.DeserializeObject<EmailMessage>(messageBody);
-					IDbConnection connection = dbm.GetDatabaseConnection(cm.DB_CONNECTION_STRING);
+					connection = dbm.GetDatabaseConnection(cm.DB_CONNECTION_STRING);
 
 					if (newEmail.FromEmail == null)
 					{
@@ -75,6 +76,7 @@ namespace PrileVan.modules
 				catch (Exception e)
 				{
 					cm.logger.log("ERROR", "EmailRulesAutomation-Exception creating the element: " + e.Message + " | " + e.StackTrace + " [ " + e.GetType().ToString() + "]", 0);
+					connection?.Close();
 				}
 			};
 			rbMQ.readChannelEra.BasicConsume(cm.MQ_MESSAGING_QUEUE_NAME, true, rbMQ.consumerEra); //Start listening ISM->Module queue.

@@ -36,10 +36,11 @@ namespace PrileVan.modules
             {
                 cm.logger.log("INFO", "SQLConnection Module Or IntegrationProxy - Rabbit Received", 0);
                 byte[] body = msj.Body.ToArray();
+                IDbConnection connection = null;
                 try
                 {
                     string message = Encoding.UTF8.GetString(body);
-                    IDbConnection connection = dbm.GetDatabaseConnection(cm.DB_CONNECTION_STRING);
+                    connection = dbm.GetDatabaseConnection(cm.DB_CONNECTION_STRING);
                     
                     // Deserializar el JSON recibido
                     SyncParameters modelElement = JsonConvert.DeserializeObject<SyncParameters>(message);
@@ -80,6 +81,7 @@ namespace PrileVan.modules
                 catch (Exception e)
                 {
                     cm.logger.log("ERROR", "SyncProxyReader-Exception receiving message from Integration queue: " + e.Message + " | " + e.StackTrace + " [ " + e.GetType().ToString() + "]", 0);
+                    connection?.Close();
                 }
             };
 
