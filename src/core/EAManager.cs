@@ -38,7 +38,7 @@ namespace PrileVan.core
                     return null;
                 }
 
-                if (Path == null)
+                if (Path == null || Path.All(string.IsNullOrEmpty))
                 {
                     cm.logger.log("INFO", "GetPackageByRootAndPath - there is not path. the element will be created in the Main package with guid : " + package.ea_guid, 0);
                     return package;
@@ -302,7 +302,7 @@ INSERT INTO t_object(
                 { "@Name",          namePath },
                 { "@Author",        "PrileVan" },
                 { "@Version",       "1.0" },
-                { "@Package_ID",    2 },
+                { "@Package_ID",    package.Package_ID },
                 { "@Complexity",    "1" },
                 { "@Backcolor",     -1 },
                 { "@BorderWidth",   -1 },
@@ -1026,26 +1026,26 @@ WHERE o.ea_guid = @guid";
                 {
                     if (tagValue.Value.Length < 255)
                     {
-                        valuePropertyTable = this.Escape(tagValue.Value);
+                        valuePropertyTable = "'" + this.Escape(tagValue.Value) + "'";
                     }
                     else
                     {
-                        valuePropertyTable = "<memo>";
-                        notesPropertyTable = this.Escape(tagValue.Value);
+                        valuePropertyTable = "'<memo>'";
+                        notesPropertyTable = "'" + this.Escape(tagValue.Value) + "'";
                     }
                 }
 
                 if (tagValue.Notes != null)
                 {
-                    valuePropertyTable = "<memo>";
-                    notesPropertyTable = this.Escape(tagValue.Notes);
+                    valuePropertyTable = "'<memo>'";
+                    notesPropertyTable = "'" + this.Escape(tagValue.Notes) + "'";
                 }
 
                 if (guidPropertyTableElement != "")
                 {
                     setPorpertyTableElement = "UPDATE t_objectproperties " +
-                        " SET Value = '" + valuePropertyTable + "'," +
-                        " Notes = '" + notesPropertyTable + "'" +
+                        " SET Value = " + valuePropertyTable + "," +
+                        " Notes = " + notesPropertyTable +
                         " WHERE Object_ID = " + elementID.ToString() +
                         " AND Property = '" + this.Escape(tagValue.Tag) + "'";
                 }
@@ -1055,8 +1055,8 @@ WHERE o.ea_guid = @guid";
                         "(Property,Value,Notes,Object_ID, ea_guid) " +
                         "VALUES(" +
                         "'" + this.Escape(tagValue.Tag) + "'," +
-                        "'" + valuePropertyTable + "'," +
-                        "'" + notesPropertyTable + "'," +
+                        valuePropertyTable + "," +
+                        notesPropertyTable + "," +
                         "" + elementID.ToString() + "," +
                         "'{" + System.Guid.NewGuid().ToString("D").ToUpper() + "}')";
                 }
@@ -1186,11 +1186,11 @@ WHERE o.ea_guid = @guid";
                         tableTSnapshot.Add("SeriesID", seriesID);
                         tableTSnapshot.Add("Position", "0");
                         tableTSnapshot.Add("SnapshotName", "DataBaselinePackageSnapshot");
-                        tableTSnapshot.Add("Notes", "NULL");
+                        tableTSnapshot.Add("Notes", null);
                         tableTSnapshot.Add("Style", "<EMPTY>");
                         tableTSnapshot.Add("ElementID", packageGuid);
                         tableTSnapshot.Add("ElementType", "Package");
-                        tableTSnapshot.Add("StrContent", "NULL");
+                        tableTSnapshot.Add("StrContent", null);
                         tableTSnapshot.Add("BinContent2", "NULL");
 
                         // Construccion del diccionario para la tabla t_Version
@@ -1198,11 +1198,11 @@ WHERE o.ea_guid = @guid";
                         tableTVersion.Add("VersionID", seriesID);
                         tableTVersion.Add("ElementType", "BaselinePackageSnapshot");
                         tableTVersion.Add("Flags", "T=0");
-                        tableTVersion.Add("ExternalFile", "NULL");
+                        tableTVersion.Add("ExternalFile", null);
                         tableTVersion.Add("Notes", GetCurrentVersion());
                         tableTVersion.Add("Owner", cm.EA_USERNAME);
                         tableTVersion.Add("VersionDate", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
-                        tableTVersion.Add("Branch", "NULL");
+                        tableTVersion.Add("Branch", null);
                         tableTVersion.Add("ElementXML", "");
 
                         // Se ejecutan los procedimientos para cada tabla

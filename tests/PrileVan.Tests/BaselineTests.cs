@@ -54,13 +54,13 @@ namespace PrileVan.Tests
                 Bus.Publish("PrileVan_Baseline", "{P}");
                 Service.Until(() => Log.Text().Contains("Snapshot created successfully for: {P}"), "the snapshot");
             }
-            object[] snapshot = Db.Rows(engine, "SELECT SnapshotName, ElementID, ElementType, SeriesID, BinContent1 FROM t_snapshot").Single();
-            Assert.Equal(new object[] { "DataBaselinePackageSnapshot", "{P}", "Package" }, snapshot.Take(3));
-            object[] version = Db.Rows(engine, "SELECT ElementID, VersionID, ElementType FROM t_version").Single();
-            Assert.Equal(new object[] { "{P}", snapshot[3], "BaselinePackageSnapshot" }, version);
+            object[] snapshot = Db.Rows(engine, "SELECT SnapshotName, ElementID, ElementType, Notes, StrContent, SeriesID, BinContent1 FROM t_snapshot").Single();
+            Assert.Equal(new object[] { "DataBaselinePackageSnapshot", "{P}", "Package", null, null }, snapshot.Take(5));
+            object[] version = Db.Rows(engine, "SELECT ElementID, VersionID, ElementType, ExternalFile, Branch FROM t_version").Single();
+            Assert.Equal(new object[] { "{P}", snapshot[5], "BaselinePackageSnapshot", null, null }, version);
 
             string text;
-            using (ZipArchive zip = new ZipArchive(new MemoryStream((byte[])snapshot[4])))
+            using (ZipArchive zip = new ZipArchive(new MemoryStream((byte[])snapshot[6])))
             using (StreamReader reader = new StreamReader(zip.GetEntry("str.dat").Open(), Encoding.Unicode))
             {
                 text = reader.ReadToEnd();

@@ -8,11 +8,12 @@ namespace PrileVan.Tests
 {
     public class IntegrationTests
     {
-        static string Message(string name, string package) =>
-            "{\"Name\":\"" + name + "\",\"Type\":\"Requirement\",\"Stereotype\":\"Profile::Device\",\"PackageGUID\":\"" + package + "\",\"Alias\":\"" + name + "-alias\",\"Status\":\"Approved\"," +
+        static string Message(string name, string package, string path = null) =>
+            "{\"Name\":\"" + name + "\",\"Type\":\"Requirement\",\"Stereotype\":\"Profile::Device\",\"PackageGUID\":\"" + package + "\"," + (path == null ? "" : "\"PackageURL\":[\"" + path + "\"],") + "\"Alias\":\"" + name + "-alias\",\"Status\":\"Approved\"," +
             "\"AttributesToSync\":[\"Alias\",\"Status\"],\"TagValuesKey\":[\"Serial\"],\"TagValues\":[{\"Tag\":\"Serial\",\"Value\":\"S-" + name + "\"},{\"Tag\":\"Owner\",\"Value\":\"Ana\"}]}";
 
-        // MYSQL uses the stand-in that run.sh starts on the shipped settings; the others get one on their repository
+        // MYSQL uses the stand-in that run.sh starts on the shipped settings; the others get one on their repository.
+        // A pool of one connection: a message that fails must give its connection back for the next ones to run
         [Theory]
         [MemberData(nameof(Service.Engines), MemberType = typeof(Service))]
         public void ElementIsFoundOrCreatedThroughOslcThenSyncedAndMovedToItsMainPackage(string engine)
@@ -28,12 +29,14 @@ namespace PrileVan.Tests
             try
             {
                 Service.Until(() => Get(port, "qc", "") == HttpStatusCode.Unauthorized, "the OSLC stand-in");
-                using (new Service(engine, "EA_API_ENDPOINT = http://127.0.0.1:" + port))
+                using (new Service(engine, "EA_API_ENDPOINT = http://127.0.0.1:" + port, "DB_CONNECTION_STRING = " + Db.ConnectionString(engine) + ";Maximum Pool Size=1"))
                 {
+                    Bus.Publish("PrileVan_Integration", "not an element");
                     Bus.Publish("PrileVan_Integration", Message("Lost", "{NO-SUCH-PACKAGE}"));
-                    Bus.Publish("PrileVan_Integration", Message("Pump", "{MAIN}"));
-                    Bus.Publish("PrileVan_Integration", Message("Valve", "{MAIN}"));
-                    Service.Until(() => Db.Rows(engine, "SELECT 1 FROM t_objectproperties p JOIN t_object o ON o.Object_ID = p.Object_ID WHERE o.Name = 'Valve' AND p.Property = 'Owner'").Count == 1, "the created element's tags");
+                    Bus.Publish("PrileVan_Integration", Message("Pump", "{MAIN}", ""));
+                    Bus.Publish("PrileVan_Integration", Message("Valve & Seat", "{MAIN}"));
+                    Bus.Publish("PrileVan_Integration", Message("Gauge", "{MAIN}", "Gauges"));
+                    Service.Until(() => Db.Rows(engine, "SELECT 1 FROM t_objectproperties p JOIN t_object o ON o.Object_ID = p.Object_ID WHERE o.Name = 'Gauge' AND p.Property = 'Owner'").Count == 1, "the created elements' tags");
                 }
             }
             finally
@@ -41,10 +44,11 @@ namespace PrileVan.Tests
                 standIn?.Kill();
             }
             Assert.Equal(new object[] { "Pump-alias", "Approved", 110, 0 }, Db.Rows(engine, "SELECT Alias, Status, Package_ID, ParentID FROM t_object WHERE ea_guid = '{PUMP}'")[0]);
-            Assert.Equal("Ana", Db.Scalar(engine, "SELECT Value FROM t_objectproperties WHERE Object_ID = 901 AND Property = 'Owner'"));
-            Assert.Equal(new object[] { "Requirement", "Device", "Valve-alias", "Approved", 110, "S-Valve" }, Db.Rows(engine,
-                "SELECT o.Object_Type, o.Stereotype, o.Alias, o.Status, o.Package_ID, p.Value FROM t_object o JOIN t_objectproperties p ON p.Object_ID = o.Object_ID AND p.Property = 'Serial' WHERE o.Name = 'Valve'")[0]);
-            Assert.Equal(2L, Db.Scalar(engine, "SELECT COUNT(*) FROM t_object"));
+            Assert.Equal(new object[] { "Ana", null }, Db.Rows(engine, "SELECT Value, Notes FROM t_objectproperties WHERE Object_ID = 901 AND Property = 'Owner'")[0]);
+            Assert.Equal(new object[] { "Requirement", "Device", "Valve & Seat-alias", "Approved", 110, "S-Valve & Seat" }, Db.Rows(engine,
+                "SELECT o.Object_Type, o.Stereotype, o.Alias, o.Status, o.Package_ID, p.Value FROM t_object o JOIN t_objectproperties p ON p.Object_ID = o.Object_ID AND p.Property = 'Serial' WHERE o.Name = 'Valve & Seat'")[0]);
+            Assert.Equal(110, Db.Scalar(engine, "SELECT Package_ID FROM t_object WHERE Object_Type = 'Package' AND Name = 'Gauges'"));
+            Assert.Equal(4L, Db.Scalar(engine, "SELECT COUNT(*) FROM t_object"));
             Assert.Contains("The element received: Lost with stereotype: Profile::Device has not a \"Main package\"", Log.Text());
         }
 

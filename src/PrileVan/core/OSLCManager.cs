@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Net.Http;
+using System.Security;
 using System.Text;
 using System.Xml;
 using PrileVan.model;
@@ -280,8 +281,8 @@ namespace PrileVan.core
                             "xmlns:ss=\"http://www.sparxsystems.com.au/oslc_am#\">\r\n" +
                             "<oslc_am:Resource>\r\n" +
                             "<!--Required Properties-->\r\n"
-                                + "<dcterms:title>" + name + "</dcterms:title>\r\n"
-                                + "<dcterms:type>" + elementStereotype + "(UML::Requirement)</dcterms:type>\r\n"
+                                + "<dcterms:title>" + SecurityElement.Escape(name) + "</dcterms:title>\r\n"
+                                + "<dcterms:type>" + SecurityElement.Escape(elementStereotype) + "(UML::Requirement)</dcterms:type>\r\n"
                                 + "<ss:resourcetype>Element</ss:resourcetype>\t\r\n"
                                 + "<ss:parentresourceidentifier>pk_" + parentGuidWithoutParenthesis + "</ss:parentresourceidentifier>\r\n"
                                 + "<ss:useridentifier>" + cm.OSLC_USER_IDENTIFIER + "</ss:useridentifier>\r\n"

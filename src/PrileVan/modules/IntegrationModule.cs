@@ -31,10 +31,11 @@ namespace PrileVan.modules
 			rbMQ.consumerInt.Received += (model, msj) =>
 			{
 				byte[] body = msj.Body.ToArray();
+				IDbConnection connection = null;
 				try
 				{
 					string messageBody = Encoding.UTF8.GetString(body);
-					IDbConnection connection = dbm.GetDatabaseConnection(cm.DB_CONNECTION_STRING);
+					connection = dbm.GetDatabaseConnection(cm.DB_CONNECTION_STRING);
 
 					cm.logger.log("INFO", "IntegrationModule - open connection", 0);
 					Element elementFromMsg = JsonConvert.DeserializeObject<Element>(messageBody);
@@ -76,6 +77,7 @@ namespace PrileVan.modules
 				catch (Exception e)
 				{
 					cm.logger.log("ERROR", "Exception receiving message from Integration queue: " + e.Message + " | " + e.StackTrace + " [ " + e.GetType().ToString() + "]", 0);
+					connection?.Close();
 				}
 			};
 			rbMQ.readChannelInt.BasicConsume(cm.MQ_INTEGRATION_QUEUE_NAME, true, rbMQ.consumerInt); //Start listening ISM->Module queue.
