@@ -183,7 +183,7 @@ namespace PrileVan.core
                 }
                 else if (cm.MQ_AUTH_TYPE == "REMOTE")
                 {
-                    factory.Uri = new Uri("amqps://" + cm.MQ_USERNAME + ":" + cm.MQ_PASSWORD + "@" + cm.MQ_HOSTNAME + ":" + cm.MQ_PORT + "/");
+                    factory.Uri = new Uri("amqps://" + Uri.EscapeDataString(cm.MQ_USERNAME) + ":" + Uri.EscapeDataString(cm.MQ_PASSWORD) + "@" + cm.MQ_HOSTNAME + ":" + cm.MQ_PORT + "/");
                 }
                 
                 IConnection conn = factory.CreateConnection();

@@ -281,6 +281,7 @@ namespace PrileVan.core
             catch (Exception e)
             {
                 cm.logger.log("ERROR", "GenerateSnapshotXml-Exception: " + e);
+                result = null;
             }
 
            

@@ -46,10 +46,10 @@ namespace PrileVan.modules
             cm.logger.log("DEBUG", "Start MainLogPuller ");
             IDbConnection connection = dbm.GetDatabaseConnection(cm.DB_CONNECTION_STRING);
             cm.logger.log("INFO", "MainLogPuller - Open connection");
-            List<EAElement> listElements = GetLogPullerElements(connection);
-            cm.logger.log("DEBUG", "MainLogPuller " + listElements.Count.ToString() + " found elements");
             try
             {
+                List<EAElement> listElements = GetLogPullerElements(connection);
+                cm.logger.log("DEBUG", "MainLogPuller " + listElements.Count.ToString() + " found elements");
                 for (int i = 0; i < listElements.Count; i++)
                 {
 
