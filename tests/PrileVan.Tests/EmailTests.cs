@@ -17,8 +17,7 @@ namespace PrileVan.Tests
             Db.Exec("MYSQL", "INSERT INTO t_document (DocID, DocName, ElementID, ElementType, DocType) VALUES ('{IMG}', 'Main', '{DIAG}', 'Diagram', 'DiagramImage')");
             // the HTML body as it goes out: UTF-8 with its preamble, in base64
             string html = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetPreamble().Concat(System.Text.Encoding.UTF8.GetBytes("<p>Hello <b>team</b></p>")).ToArray());
-            // a pool of one connection: the message without its diagram list must give its connection back
-            using (new Service("MYSQL", "DB_CONNECTION_STRING = " + Db.ConnectionString("MYSQL") + ";Maximum Pool Size=1"))
+            using (new Service("MYSQL", Db.OneConnection("MYSQL")))
             {
                 Bus.Publish("PrileVan_Messaging", "{\"Subject\":\"No diagram list\",\"HtmlMsg\":\"-\",\"ToList\":[\"to1@localhost\"],\"CcList\":[],\"BccList\":[]}");
                 Bus.Publish("PrileVan_Messaging", "{\"Subject\":\"" + subject + "\",\"HtmlMsg\":\"<p>Hello <b>team</b></p>\",\"ToList\":[\"to1@localhost\",\"\",\"to2@localhost\"]," +

@@ -12,8 +12,7 @@ namespace PrileVan.Tests
             "{\"Name\":\"" + name + "\",\"Type\":\"Requirement\",\"Stereotype\":\"Profile::Device\",\"PackageGUID\":\"" + package + "\"," + (path == null ? "" : "\"PackageURL\":[\"" + path + "\"],") + "\"Alias\":\"" + name + "-alias\",\"Status\":\"Approved\"," +
             "\"AttributesToSync\":[\"Alias\",\"Status\"],\"TagValuesKey\":[\"Serial\"],\"TagValues\":[{\"Tag\":\"Serial\",\"Value\":\"S-" + name + "\"},{\"Tag\":\"Owner\",\"Value\":\"Ana\"}]}";
 
-        // MYSQL uses the stand-in that run.sh starts on the shipped settings; the others get one on their repository.
-        // A pool of one connection: a message that fails must give its connection back for the next ones to run
+        // MYSQL uses the stand-in that run.sh starts on the shipped settings; the others get one on their repository
         [Theory]
         [MemberData(nameof(Service.Engines), MemberType = typeof(Service))]
         public void ElementIsFoundOrCreatedThroughOslcThenSyncedAndMovedToItsMainPackage(string engine)
@@ -29,7 +28,7 @@ namespace PrileVan.Tests
             try
             {
                 Service.Until(() => Get(port, "qc", "") == HttpStatusCode.Unauthorized, "the OSLC stand-in");
-                using (new Service(engine, "EA_API_ENDPOINT = http://127.0.0.1:" + port, "DB_CONNECTION_STRING = " + Db.ConnectionString(engine) + ";Maximum Pool Size=1"))
+                using (new Service(engine, "EA_API_ENDPOINT = http://127.0.0.1:" + port, Db.OneConnection(engine)))
                 {
                     Bus.Publish("PrileVan_Integration", "not an element");
                     Bus.Publish("PrileVan_Integration", Message("Lost", "{NO-SUCH-PACKAGE}"));

@@ -118,6 +118,9 @@ namespace PrileVan.Tests
             ? "Server=127.0.0.1;Port=3306;Database=ea;Uid=ea;Pwd=ea;SslMode=None"
             : "Host=127.0.0.1;Port=5432;Database=ea;Username=ea;Password=ea";
 
+        // the service's setting for a pool of one connection: a message that fails must give its connection back for the next ones to run
+        public static string OneConnection(string engine) => "DB_CONNECTION_STRING = " + ConnectionString(engine) + ";Maximum Pool Size=1";
+
         public static IDbConnection Open(string engine)
         {
             IDbConnection connection = engine == "MYSQL" ? (IDbConnection)new MySqlConnection(ConnectionString(engine)) : new NpgsqlConnection(ConnectionString(engine));

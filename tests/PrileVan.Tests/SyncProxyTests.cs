@@ -30,8 +30,7 @@ namespace PrileVan.Tests
             Db.Reset(engine);
             Db.Exec(engine, Model);
             Bus.Purge("PrileVan_SyncDBQueue");
-            // a pool of one connection: the message that fails must give its connection back
-            using (new Service(engine, "DB_CONNECTION_STRING = " + Db.ConnectionString(engine) + ";Maximum Pool Size=1"))
+            using (new Service(engine, Db.OneConnection(engine)))
             {
                 Bus.Publish("PrileVan_SyncProxy", "not parameters");
                 Bus.Publish("PrileVan_SyncProxy", SyncDB.Replace("Sync Config", "Nothing"));
