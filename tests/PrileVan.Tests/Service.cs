@@ -96,7 +96,20 @@ namespace PrileVan.Tests
         public static void Publish(string routingKey, string json) =>
             channel.BasicPublish("PrileVanExchange", routingKey, null, Encoding.UTF8.GetBytes(json));
 
-        public static void Purge(string queue) => channel.QueuePurge(queue);
+        // on a fresh broker the service has not declared the queue yet: there is nothing to purge, and the shared channel stays open
+        public static void Purge(string queue)
+        {
+            using (IModel model = connection.CreateModel())
+            {
+                try
+                {
+                    model.QueuePurge(queue);
+                }
+                catch (RabbitMQ.Client.Exceptions.OperationInterruptedException)
+                {
+                }
+            }
+        }
 
         public static List<string> Read(string queue)
         {
