@@ -5,6 +5,7 @@ using System.Data;
 using System.Text;
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using PrileVan.core;
 using PrileVan.model;
 using System.ServiceProcess;
 using System.Linq;
@@ -16,13 +17,13 @@ namespace PrileVan.modules
 {
     class IntegrationProxy
     {
-        PrileVan.core.ConfigManager cm;
-        PrileVan.core.RabbitManager rbMQ;
-        PrileVan.core.DatabaseManager dbm;
+        ConfigManager cm;
+        RabbitManager rbMQ;
+        DatabaseManager dbm;
         // Update stereotypes names when a new product is created, and entra id security config is required
         private static readonly HashSet<string> _entraIdElementsConfigStereotypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "All users of AD group", "Ignore EA group", "Ignore EA user", "Ignore EA user group" };
 
-        public IntegrationProxy(ref PrileVan.core.ConfigManager cm, PrileVan.core.RabbitManager rbMQ, PrileVan.core.DatabaseManager dbm)
+        public IntegrationProxy(ref ConfigManager cm, RabbitManager rbMQ, DatabaseManager dbm)
         {
             this.cm = cm;
             this.rbMQ = rbMQ;
@@ -45,7 +46,7 @@ namespace PrileVan.modules
                     // Deserializar el JSON recibido
                     SyncParameters modelElement = JsonConvert.DeserializeObject<SyncParameters>(message);
                     
-                    if ((int)modelElement.MessageType == 0)
+                    if (modelElement.MessageType == Message.Mode.GET_PARAMETERS)
                     {
                        // Generar lista de todos los objectids para el stereotype en cuestión
                         cm.logger.log("DEBUG", "SyncProxyReader - MessageType:0", 0);
@@ -135,12 +136,12 @@ namespace PrileVan.modules
                 foreach (int objectId in objectIdList)   // Enviar cada elemento en un mensaje diferente
                 {
 					// Llenamos lista de attributeConnections y tagValueConnections (una por cada PortRule)
-					List<SyncConfiguration.Connection> connections1 = new List<SyncConfiguration.Connection>();
-					List<SyncConfiguration.Connection> connections2 = new List<SyncConfiguration.Connection>();
+					List<SyncConfiguration.Connection> attributeConnections = new List<SyncConfiguration.Connection>();
+					List<SyncConfiguration.Connection> tagValueConnections = new List<SyncConfiguration.Connection>();
 					List<string> columns = new List<string>() { "ea_guid" }; //Esto no soporta obtener todos los valores del modelElement
 
 					string query = MakeDynamicQuery(columns, objectId);
-					string parenrGuid = GetParentGuid(query, connection);
+					string parentGuid = GetParentGuid(query, connection);
 
 					// Comprobamos si existen valores del objeto en t_objectproperties y los añadimos a la lista tagValues
 					Dictionary<string, string> tagValues = GetObjectTagValues(objectId, dbm, connection);
@@ -149,20 +150,20 @@ namespace PrileVan.modules
 					{
 						string sourceType = "Port";
 						string targetType = "Port";
-						connections1 = MakeConnectionElements(modelElement, sourceType, targetType, objectId, connection, 0);
-						connections2 = MakeConnectionElements(modelElement, sourceType, targetType, objectId, connection, 1);
+						attributeConnections = MakeConnectionElements(modelElement, sourceType, targetType, objectId, connection, 0);
+						tagValueConnections = MakeConnectionElements(modelElement, sourceType, targetType, objectId, connection, 1);
 					} 
 					else 
 					{
 						cm.logger.log("DEBUG", "There are not PortRules for element with stereotype: " + modelElement.Stereotype + ". No connection elements will be sent", 0);
 					}
 									
-					syncConfigurationElement.Guid = parenrGuid;
+					syncConfigurationElement.Guid = parentGuid;
 					syncConfigurationElement.ObjectID = objectId;
 					syncConfigurationElement.Stereotype = stereotype;
 					syncConfigurationElement.TagValues = tagValues;
-					syncConfigurationElement.AttributeConnections = connections1;
-					syncConfigurationElement.TagValueConnections = connections2;
+					syncConfigurationElement.AttributeConnections = attributeConnections;
+					syncConfigurationElement.TagValueConnections = tagValueConnections;
 					syncConfigurationElement.MessageType = Message.Mode.GET_PARAMETERS_RESULT;
                     // Enviar a la cola de retorno
                     IModel channel = rbMQ.MakeRabbitPublishChannel(productResult);
@@ -256,8 +257,8 @@ namespace PrileVan.modules
 					int objIdTarget = objIdPair[1];
 					Port portTarget = MakePortElement(objIdTarget,connection, targetStereotype);
 					// Creamos conexion con los ports de target y source
-					SyncConfiguration.Connection connection1 = new SyncConfiguration.Connection { Source = portSource, Target = portTarget };
-					connections.Add(connection1);
+					SyncConfiguration.Connection portConnection = new SyncConfiguration.Connection { Source = portSource, Target = portTarget };
+					connections.Add(portConnection);
 				}
 				return connections;
 			} 
@@ -448,7 +449,7 @@ namespace PrileVan.modules
 			return selection;
 		}
 
-		private Dictionary<string, string> GetObjectTagValues(int ObjectID, PrileVan.core.DatabaseManager dbm, IDbConnection con)
+		private Dictionary<string, string> GetObjectTagValues(int ObjectID, DatabaseManager dbm, IDbConnection con)
 		{
 			cm.logger.log("DEBUG", "GetObjectTagValues start ", 0);
 			Dictionary<string, string> objectTagValues = new Dictionary<string, string>();
