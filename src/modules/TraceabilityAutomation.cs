@@ -54,11 +54,11 @@ namespace PrileVan.modules
                     {
                         int elementId = traceabilityElement.SourceObjectId;
                         int folderId = traceabilityElement.TargetObjectId;
-                        string mySQLQuery1 =
+                        string mySQLQuery =
                             "UPDATE t_object SET Package_ID = " + folderId + ", ParentID = 0  WHERE Object_ID = " +
                             elementId;
 
-                        dbm.ExecuteNonQueryMethods(connection, mySQLQuery1);
+                        dbm.ExecuteNonQueryMethods(connection, mySQLQuery);
 
                         this.cm.logger.log("INFO", String.Format("TraceabilityModule: element with object_ID:{0} was moved to folder with Package_ID:{1}", elementId, folderId), 0);
 
@@ -327,9 +327,7 @@ namespace PrileVan.modules
         {
             cm.logger.log("DEBUG", "Start MakeConnectorElement", 0);
             string newGuid = Guid.NewGuid().ToString("D").ToUpper();
-            string query1 = "";
-
-            query1 = "INSERT INTO t_connector(SourceAccess,DestAccess,SourceContainment,DestContainment,VirtualInheritance,LineColor, " +
+            string columnSQL = "INSERT INTO t_connector(SourceAccess,DestAccess,SourceContainment,DestContainment,VirtualInheritance,LineColor, " +
                      "PDATA5,DestIsNavigable, SourceChangeable,DestChangeable,SourceTS,DestTS,Target2,SourceStyle,DestStyle, Direction, "+
                      "Connector_Type, Start_Object_ID, End_Object_ID, ea_guid";
         
@@ -346,33 +344,33 @@ namespace PrileVan.modules
                     
             if (traceabilityElement.AliasConnector != null)
             {
-                query1 += ",StyleEx";
+                columnSQL += ",StyleEx";
                 valueSQL += ",@StyleEx";
                 parameters.Add("@StyleEx", "alias=" + traceabilityElement.AliasConnector);
             }
 
             if (traceabilityElement.NameConnector != null)
             {
-                query1 += ",Name";
+                columnSQL += ",Name";
                 valueSQL += ",@Name";
                 parameters.Add("@Name", traceabilityElement.NameConnector);
             }
 
             if (traceabilityElement.NotesConnector != null)
             {
-                query1 += ",Notes";
+                columnSQL += ",Notes";
                 valueSQL += ",@Notes";
                 parameters.Add("@Notes", traceabilityElement.NotesConnector);
             }
 
             if (traceabilityElement.StereotypeConnector != null)
             {
-                query1 += ",Stereotype";
+                columnSQL += ",Stereotype";
                 valueSQL += ",@Stereotype";
                 parameters.Add("@Stereotype", traceabilityElement.StereotypeConnector);
             }
 
-            string mySQLQuery = query1 + ")" + valueSQL + ")";
+            string mySQLQuery = columnSQL + ")" + valueSQL + ")";
 
             dbm.ExecuteNonQueryWithParams(connection, mySQLQuery, parameters);
 
@@ -627,22 +625,22 @@ namespace PrileVan.modules
         }
 
 
-        private int ConnectorExist(TraceabilityElement modelEmailMessage,IDbConnection connection)
+        private int ConnectorExist(TraceabilityElement traceElement,IDbConnection connection)
         {
             cm.logger.log("DEBUG", "Start ConnectorExist-TAMA", 0);
             string sqlText = "SELECT tc.Connector_ID as ConnectorId FROM t_connector tc WHERE tc.Connector_Type = @ConnectorType" +
                              " AND tc.Direction = @Direction" +
-                                   " AND tc.Start_Object_ID =" + modelEmailMessage.SourceObjectId + " AND tc.End_Object_ID =" + modelEmailMessage.TargetObjectId
-                                   + (modelEmailMessage.StereotypeConnector != null ? " AND tc.Stereotype = @Stereotype" : "");
+                                   " AND tc.Start_Object_ID =" + traceElement.SourceObjectId + " AND tc.End_Object_ID =" + traceElement.TargetObjectId
+                                   + (traceElement.StereotypeConnector != null ? " AND tc.Stereotype = @Stereotype" : "");
 
             Dictionary<string, object> parameters = new Dictionary<string, object>
             {
-                { "@ConnectorType", modelEmailMessage.TypeConnector ?? "" },
-                { "@Direction", modelEmailMessage.DirectionConnector ?? "" }
+                { "@ConnectorType", traceElement.TypeConnector ?? "" },
+                { "@Direction", traceElement.DirectionConnector ?? "" }
             };
-            if (modelEmailMessage.StereotypeConnector != null)
+            if (traceElement.StereotypeConnector != null)
             {
-                parameters.Add("@Stereotype", modelEmailMessage.StereotypeConnector);
+                parameters.Add("@Stereotype", traceElement.StereotypeConnector);
             }
 
 
@@ -658,14 +656,14 @@ namespace PrileVan.modules
                     while (reader.Read())
                     {
                         connectorID = reader.GetInt32(0);
-                        cm.logger.log("INFO", "ConnectorExist: Connector with type:" + modelEmailMessage.TypeConnector + ", Stereotype:" +
-                          modelEmailMessage.StereotypeConnector + " and directrion:" + modelEmailMessage.DirectionConnector + " found", 0);
+                        cm.logger.log("INFO", "ConnectorExist: Connector with type:" + traceElement.TypeConnector + ", Stereotype:" +
+                          traceElement.StereotypeConnector + " and directrion:" + traceElement.DirectionConnector + " found", 0);
 
                     }
                     if (connectorID == 0)
                     {
-                        cm.logger.log("INFO", "ConnectorExist: Connector with type:" + modelEmailMessage.TypeConnector + ", Stereotype:" +
-                          modelEmailMessage.StereotypeConnector + " and directrion:" + modelEmailMessage.DirectionConnector + " not found", 0);
+                        cm.logger.log("INFO", "ConnectorExist: Connector with type:" + traceElement.TypeConnector + ", Stereotype:" +
+                          traceElement.StereotypeConnector + " and directrion:" + traceElement.DirectionConnector + " not found", 0);
 
                     }
 
@@ -676,8 +674,8 @@ namespace PrileVan.modules
                 }
                 else
                 {
-                    cm.logger.log("INFO", "ConnectorExist: Connector with type:" + modelEmailMessage.TypeConnector + ", Stereotype:" +
-                         modelEmailMessage.StereotypeConnector + " and directrion:" + modelEmailMessage.DirectionConnector + " not found", 0);
+                    cm.logger.log("INFO", "ConnectorExist: Connector with type:" + traceElement.TypeConnector + ", Stereotype:" +
+                         traceElement.StereotypeConnector + " and directrion:" + traceElement.DirectionConnector + " not found", 0);
 
                     reader.Close();
                     cm.logger.log("DEBUG", "ConnectorExist: close datareader", 0);
