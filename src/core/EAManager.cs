@@ -60,7 +60,7 @@ namespace PrileVan.core
 
                 cm.logger.log("INFO", "GetPackageByRootAndPath - package found. Package-guid is: " + package.ea_guid, 0);
                 //Se busca el paquete en la estructura del componente.
-                model.EAPackage resultPackage = GetPackageByRootAndPath(package, Path, 0, connection);
+                EAPackage resultPackage = GetPackageByRootAndPath(package, Path, 0, connection);
 
                 return resultPackage;
 
@@ -106,7 +106,7 @@ namespace PrileVan.core
 
                 cm.logger.log("INFO", "Creating new Package: " + Path[index], 0);
                 //Se llega a esta parte si no se encontro ningun paquete hijo con el nombre indicado, por lo tanto se crea el paquete pero tambien se debe heredar valores de la carpeta padre.
-                model.EAPackage newEAPackage = MakeEAPackageNestedPackage(package, Path[index], connection);
+                EAPackage newEAPackage = MakeEAPackageNestedPackage(package, Path[index], connection);
 
                 //Se obtienen los locks del paquete padre para atarlos al nuevo paquete.
                 Dictionary<string, string> locksParent = GetParentLocks(connection, package.ea_guid);
@@ -254,7 +254,7 @@ namespace PrileVan.core
         }
 
 
-        private model.EAPackage MakeEAPackageNestedPackage(EAPackage package, String namePath, IDbConnection connection)
+        private EAPackage MakeEAPackageNestedPackage(EAPackage package, String namePath, IDbConnection connection)
         {
             cm.logger.log("DEBUG", "Start MakeEAPackageNestedPackage", 0);
 
@@ -425,7 +425,7 @@ INSERT INTO t_object(
         }
 
     
-        public List<EAElement> GetElementByIntegrationData(model.Element modelElement, IDbConnection connection)
+        public List<EAElement> GetElementByIntegrationData(Element modelElement, IDbConnection connection)
         {
             cm.logger.log("DEBUG", "GetElementByIntegrationData start", 0);
             string objectType = modelElement.Type;
@@ -1294,24 +1294,24 @@ WHERE o.ea_guid = @guid";
         string snapshotID =   parameters["SnapshotID"];
         string seriesID =     parameters["SeriesID"];
         string position =     parameters["Position"];
-        string snSapshotName = parameters["SnapshotName"];
+        string snapshotName = parameters["SnapshotName"];
         string notes =        parameters["Notes"];
         string style =        parameters["Style"];
         string elementID =    parameters["ElementID"];
         string elementType =  parameters["ElementType"];
         string StrContent =   parameters["StrContent"];
         string binContent2 =  parameters["BinContent2"]; // No se usa, va a NULL
-        string insert2 = @"
+        string insertSnapshot = @"
 INSERT INTO t_snapshot (SnapshotID, SeriesID, Position, SnapshotName, Notes, Style, ElementID, ElementType, StrContent, binContent1, binContent2)
 VALUES (@SnapshotID, @SeriesID, @Position, @SnapshotName, @Notes, @Style, @ElementID, @ElementType, @StrContent, @binContent1, @binContent2)
 ";
 
-var params2 = new Dictionary<string, object>
+var snapshotParams = new Dictionary<string, object>
 {
     { "@SnapshotID",     snapshotID },
     { "@SeriesID",       seriesID },
     { "@Position",       position },
-    { "@SnapshotName",   snSapshotName },
+    { "@SnapshotName",   snapshotName },
     { "@Notes",          (object)notes ?? DBNull.Value },
     { "@Style",          style },
     { "@ElementID",      elementID },
@@ -1321,8 +1321,8 @@ var params2 = new Dictionary<string, object>
     { "@binContent2",    null } // NULL si no se usa
                     };
 
-                cm.logger.log("DEBUG", "SetTSnapshotRegister-Insert(Query): " + insert2, 0);
-                dbm.ExecuteNonQueryWithParams(connection, insert2, params2);
+                cm.logger.log("DEBUG", "SetTSnapshotRegister-Insert(Query): " + insertSnapshot, 0);
+                dbm.ExecuteNonQueryWithParams(connection, insertSnapshot, snapshotParams);
                 return true;
             }
             catch (Exception e)
@@ -1350,11 +1350,11 @@ var params2 = new Dictionary<string, object>
     string VersionDate =  parameters["VersionDate"];
     string Branch =       parameters["Branch"];
     string ElementXML =   parameters["ElementXML"];
-    string insert1 = @"
+    string insertVersion = @"
 INSERT INTO t_version (ElementID, VersionID, ElementType, Flags, ExternalFile, Notes, Owner, VersionDate, Branch, ElementXML)
 VALUES (@ElementID, @VersionID, @ElementType, @Flags, @ExternalFile, @Notes, @Owner, @VersionDate, @Branch, @ElementXML)";
 
-var params1 = new Dictionary<string, object>
+var versionParams = new Dictionary<string, object>
 {
     { "@ElementID",    ElementID },
     { "@VersionID",    VersionID },
@@ -1367,8 +1367,8 @@ var params1 = new Dictionary<string, object>
     { "@Branch",       (object)Branch ?? DBNull.Value },
     { "@ElementXML",   "" }
                     };
-                cm.logger.log("DEBUG", "SetTVersionRegister-Insert(Query): " + insert1, 0);
-                dbm.ExecuteNonQueryWithParams(connection, insert1, params1);
+                cm.logger.log("DEBUG", "SetTVersionRegister-Insert(Query): " + insertVersion, 0);
+                dbm.ExecuteNonQueryWithParams(connection, insertVersion, versionParams);
                 return true;
             }
             catch (Exception e)
