@@ -193,333 +193,333 @@ namespace PrileVan.core
             if(!line.Equals("") && !line.StartsWith("#"))
             {
                 string[] tokens = line.Split(new[] { '=' }, 2);
-                string a = tokens[0].Trim();
-                string b = tokens[1].Trim();
+                string key = tokens[0].Trim();
+                string value = tokens[1].Trim();
                 
 
                 // put a switch with the variables needed to be configured in
-                switch(a)
+                switch(key)
                 {
                     //Tool Auth Type
                     case "EA_AUTH_TYPE":
-                        EA_AUTH_TYPE = b;
+                        EA_AUTH_TYPE = value;
                         break;
 
                     //EA EAP File - this is for host file provided by Web server
                     case "EA_EAP_FILE":
-                        EA_EAP_FILE = b;
+                        EA_EAP_FILE = value;
                         break;
 
                     //EA username
                     case "EA_USERNAME":
-                        EA_USERNAME = b;
+                        EA_USERNAME = value;
                         break;
 
                     //EA password
                     case "EA_PASSWORD":
-                        EA_PASSWORD = b;
+                        EA_PASSWORD = value;
                         break;
 
                     //EA API endpoint --removed http://computername/egaapi/login( used in version V4)
                     //now contains only EA API token url --updated in version 5.0.0
                     case "EA_API_ENDPOINT":
-                        EA_API_ENDPOINT = b;
+                        EA_API_ENDPOINT = value;
                         break;
 
                     // OSLC Keep Session alive
                     case "KEEP_OSLC_SESSION_ALIVE_MIN":
-                        KEEP_OSLC_SESSION_ALIVE_MIN = b;
+                        KEEP_OSLC_SESSION_ALIVE_MIN = value;
                         break;
 
                     //SQL engine used by Server - choice between 4 options
                     case "DB_SQL_ENGINE":
-                        DB_SQL_ENGINE = b;
+                        DB_SQL_ENGINE = value;
                         break;
 
                     //Connection string must follow normal convention by SQL engine type
                     case "DB_CONNECTION_STRING":
-                        DB_CONNECTION_STRING = b;
+                        DB_CONNECTION_STRING = value;
                         break;
 
                     //Days to delete logfiles
                     case "DELETE_OLDER_THAN_DAYS":
-                        DELETE_OLDER_THAN_DAYS = b;
+                        DELETE_OLDER_THAN_DAYS = value;
                         break;
 
                     //set the logger level
                     case "LOGGER_LEVEL":
-                        LOGGER_LEVEL = b;
+                        LOGGER_LEVEL = value;
                         break;
 
                     //set the decimal interval for LogPuller scanner (0,5 equals 30s  | 1 equals 1 min | default is 1 min)
                     case "LOG_PULLER_INTERVAL_IN_MIN":
-                        LOG_PULLER_INTERVAL_IN_MIN= b;
+                        LOG_PULLER_INTERVAL_IN_MIN= value;
                         break;
 
                     // RabbitMQ Auth Type (PLAIN for now)
                     case "MQ_AUTH_TYPE":
-                        MQ_AUTH_TYPE = b;
+                        MQ_AUTH_TYPE = value;
                         break;
 
                     // RabbitMQ username
                     case "MQ_USERNAME":
-                        MQ_USERNAME = b;
+                        MQ_USERNAME = value;
                         break;
 
                     // RabbitMQ password
                     case "MQ_PASSWORD":
-                        MQ_PASSWORD = b;
+                        MQ_PASSWORD = value;
                         break;
 
                     // RabbitMQ virtual host
                     case "MQ_VIRTUALHOST":
-                        MQ_VIRTUALHOST = b;
+                        MQ_VIRTUALHOST = value;
                         break;
 
                     // RabbitMQ hostname
                     case "MQ_HOSTNAME":
-                        MQ_HOSTNAME = b;
+                        MQ_HOSTNAME = value;
                         break;
 
                      // RabbitMQ port --changed in version V4
                     case "MQ_PORT":
-                        MQ_PORT = b;
+                        MQ_PORT = value;
                         break;
 
                     // RabbitMQ exchange name (string)
                     case "MQ_EXCHANGE_NAME":
-                        MQ_EXCHANGE_NAME = b;
+                        MQ_EXCHANGE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_INTEGRATION_QUEUE_NAME" :
-                        MQ_INTEGRATION_QUEUE_NAME = b;
+                        MQ_INTEGRATION_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_SYNCPROXY_QUEUE_NAME":
-                        MQ_SYNCPROXY_QUEUE_NAME = b;
+                        MQ_SYNCPROXY_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_SYNCDB_QUEUE_NAME":
-                        MQ_SYNCDB_QUEUE_NAME = b;
+                        MQ_SYNCDB_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_SYNCAZURECLOUD_QUEUE_NAME":
-                        MQ_SYNCAZURECLOUD_QUEUE_NAME = b;
+                        MQ_SYNCAZURECLOUD_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_SYNCMICRORFOCUS_QUEUE_NAME":
-                        MQ_SYNCMICRORFOCUS_QUEUE_NAME = b;
+                        MQ_SYNCMICRORFOCUS_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_SYNCEXCEL_QUEUE_NAME":
-                        MQ_SYNCEXCEL_QUEUE_NAME = b;
+                        MQ_SYNCEXCEL_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_SYNCGCP_QUEUE_NAME":
-                        MQ_SYNCGCP_QUEUE_NAME = b;
+                        MQ_SYNCGCP_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_SYNCAWS_QUEUE_NAME":
-                        MQ_SYNCAWS_QUEUE_NAME = b;
+                        MQ_SYNCAWS_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_SYNCOCI_QUEUE_NAME":
-                        MQ_SYNCOCI_QUEUE_NAME = b;
+                        MQ_SYNCOCI_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_SYNCMSGRAPH_QUEUE_NAME":
-                        MQ_SYNCMSGRAPH_QUEUE_NAME = b;
+                        MQ_SYNCMSGRAPH_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_SYNCENTRAID_QUEUE_NAME":
-                        MQ_SYNCENTRAID_QUEUE_NAME = b;
+                        MQ_SYNCENTRAID_QUEUE_NAME = value;
                         break;
 
 
                     // RabbitMQ queue name (string)
                     case "MQ_LOGPULLER_QUEUE_NAME":
-                        MQ_LOGPULLER_QUEUE_NAME = b;
+                        MQ_LOGPULLER_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_MESSAGING_QUEUE_NAME":
-                        MQ_MESSAGING_QUEUE_NAME = b;
+                        MQ_MESSAGING_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_BASELINE_QUEUE_NAME":
-                        MQ_BASELINE_QUEUE_NAME = b;
+                        MQ_BASELINE_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_TRACEABILITY_QUEUE_NAME":
-                        MQ_TRACEABILITY_QUEUE_NAME = b;
+                        MQ_TRACEABILITY_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_DIRECTORY_QUEUE_NAME":
-                        MQ_DIRECTORY_QUEUE_NAME = b;
+                        MQ_DIRECTORY_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_LOGPULLER_MESSAGING_QUEUE_NAME":
-                        MQ_LOGPULLER_MESSAGING_QUEUE_NAME = b;
+                        MQ_LOGPULLER_MESSAGING_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_LOGPULLER_BASELINE_QUEUE_NAME":
-                        MQ_LOGPULLER_BASELINE_QUEUE_NAME = b;
+                        MQ_LOGPULLER_BASELINE_QUEUE_NAME = value;
                         break;
 
                     // RabbitMQ queue name (string)
                     case "MQ_LOGPULLER_TRACEABILITY_QUEUE_NAME":
-                        MQ_LOGPULLER_TRACEABILITY_QUEUE_NAME = b;
+                        MQ_LOGPULLER_TRACEABILITY_QUEUE_NAME = value;
                         break;
 
 
                     // RabbitMQ routing key (string)
                     case "MQ_INTEGRATION_ROUTING_KEY":
-                        MQ_INTEGRATION_ROUTING_KEY = b;
+                        MQ_INTEGRATION_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_SYNCPROXY_ROUTING_KEY":
-                        MQ_SYNCPROXY_ROUTING_KEY = b;
+                        MQ_SYNCPROXY_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_SYNCDB_ROUTING_KEY":
-                        MQ_SYNCDB_ROUTING_KEY = b;
+                        MQ_SYNCDB_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_SYNCAZURECLOUD_ROUTING_KEY":
-                        MQ_SYNCAZURECLOUD_ROUTING_KEY = b;
+                        MQ_SYNCAZURECLOUD_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_SYNCMICRORFOCUS_ROUTING_KEY":
-                        MQ_SYNCMICRORFOCUS_ROUTING_KEY = b;
+                        MQ_SYNCMICRORFOCUS_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_SYNCEXCEL_ROUTING_KEY":
-                        MQ_SYNCEXCEL_ROUTING_KEY = b;
+                        MQ_SYNCEXCEL_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_SYNCGCP_ROUTING_KEY":
-                        MQ_SYNCGCP_ROUTING_KEY = b;
+                        MQ_SYNCGCP_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_SYNCAWS_ROUTING_KEY":
-                        MQ_SYNCAWS_ROUTING_KEY = b;
+                        MQ_SYNCAWS_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_SYNCOCI_ROUTING_KEY":
-                        MQ_SYNCOCI_ROUTING_KEY = b;
+                        MQ_SYNCOCI_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_SYNCMSGRAPH_ROUTING_KEY":
-                        MQ_SYNCMSGRAPH_ROUTING_KEY = b;
+                        MQ_SYNCMSGRAPH_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_SYNCENTRAID_ROUTING_KEY":
-                        MQ_SYNCENTRAID_ROUTING_KEY = b;
+                        MQ_SYNCENTRAID_ROUTING_KEY = value;
                         break;
 
 
                     // RabbitMQ routing key (string)
                     case "MQ_LOGPULLER_ROUTING_KEY":
-                        MQ_LOGPULLER_ROUTING_KEY = b;
+                        MQ_LOGPULLER_ROUTING_KEY = value;
                         break;
                     case "MQ_MESSAGING_ROUTING_KEY":
-                        MQ_MESSAGING_ROUTING_KEY = b;
+                        MQ_MESSAGING_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_BASELINE_ROUTING_KEY":
-                        MQ_BASELINE_ROUTING_KEY = b;
+                        MQ_BASELINE_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_TRACEABILITY_ROUTING_KEY":
-                        MQ_TRACEABILITY_ROUTING_KEY = b;
+                        MQ_TRACEABILITY_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_DIRECTORY_ROUTING_KEY":
-                        MQ_DIRECTORY_ROUTING_KEY = b;
+                        MQ_DIRECTORY_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_LOGPULLER_MESSAGING_ROUTING_KEY":
-                        MQ_LOGPULLER_MESSAGING_ROUTING_KEY = b;
+                        MQ_LOGPULLER_MESSAGING_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_LOGPULLER_BASELINE_ROUTING_KEY":
-                        MQ_LOGPULLER_BASELINE_ROUTING_KEY = b;
+                        MQ_LOGPULLER_BASELINE_ROUTING_KEY = value;
                         break;
 
                     // RabbitMQ routing key (string)
                     case "MQ_LOGPULLER_TRACEABILITY_ROUTING_KEY":
-                        MQ_LOGPULLER_TRACEABILITY_ROUTING_KEY = b;
+                        MQ_LOGPULLER_TRACEABILITY_ROUTING_KEY = value;
                         break;
 
                     //Email server authentication type
                     case "EMAIL_AUTH_TYPE":
-                        EMAIL_AUTH_TYPE = b;
+                        EMAIL_AUTH_TYPE = value;
                         break;
 
                     //Email server hostname
                     case "EMAIL_HOST":
-                        EMAIL_HOST = b;
+                        EMAIL_HOST = value;
                         break;
 
                     //Email server enable ssl
                     case "ENABLE_SSL":
-                        ENABLE_SSL = b;
+                        ENABLE_SSL = value;
                         break;
 
                     //Email server port --changed in version V4
                     case "EMAIL_PORT":
-                        EMAIL_PORT= b;
+                        EMAIL_PORT= value;
                         break;
 
                     //Email server username
                     case "EMAIL_USERNAME":
-                        EMAIL_USERNAME = b;
+                        EMAIL_USERNAME = value;
                         break;
 
                     //Email server password
                     case "EMAIL_PASSWORD":
-                        EMAIL_PASSWORD = b;
+                        EMAIL_PASSWORD = value;
                         break;
 
                     //Email server from address
                     case "EMAIL_FROM":
-                        EMAIL_FROM = b;
+                        EMAIL_FROM = value;
                         break;
 
                     //Email server from name
                     case "NAME_FROM":
-                        NAME_FROM = b;
+                        NAME_FROM = value;
                         break;
                 }
             }
@@ -573,12 +573,10 @@ namespace PrileVan.core
                 }
 
                 string[] tokens = oldline.Split(new[] { '=' }, 2);
-                string a = tokens[0];
-                string b = tokens[1];
-                a = a.Trim();
-                b = b.Trim();
+                string key = tokens[0].Trim();
+                string value = tokens[1].Trim();
 
-                oldValues.Add(a, b);
+                oldValues.Add(key, value);
             }
 
             string[] newConfigFileLines = File.ReadAllLines(newConfigFilePath);
