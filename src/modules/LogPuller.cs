@@ -116,10 +116,10 @@ namespace PrileVan.modules
                     LogPullerModel msjLogPuller = JsonConvert.DeserializeObject<LogPullerModel>(Encoding.UTF8.GetString(body));
                     EAElement element = GetEAElementByObjectId(msjLogPuller.ElementObjID, connection);
                     string moduleName = msjLogPuller.ModuleName;
-                    byte[] b = FromHex(msjLogPuller.BinContent);
+                    byte[] zipContent = FromHex(msjLogPuller.BinContent);
 
 
-                      SetElementsLogPuller(element, b, moduleName + "Logs.zip", connection);
+                      SetElementsLogPuller(element, zipContent, moduleName + "Logs.zip", connection);
 
                 }
                 catch (Exception e)
@@ -685,15 +685,15 @@ namespace PrileVan.modules
         /// <summary>
         /// Creates a temporary zip file 
         /// </summary>
-        /// <param name="textToZip"></param>
+        /// <param name="bytesToZip"></param>
         /// <returns></returns>
-        private static byte[] MakesZipFromZip(byte[] textToZip)
+        private static byte[] MakesZipFromZip(byte[] bytesToZip)
         {
             using (var stream = new MemoryStream())
             {
                 using (var archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
                 using (var strm = archive.CreateEntry("str.dat").Open())
-                    strm.Write(textToZip, 0, textToZip.Length);
+                    strm.Write(bytesToZip, 0, bytesToZip.Length);
 
                 return stream.ToArray();
             }
@@ -716,12 +716,12 @@ namespace PrileVan.modules
                 using (sr = new StreamReader(path))
                 {
 
-                    string line1 = sr.ReadLine();
+                    string line = sr.ReadLine();
 
-                    while (line1 != null)
+                    while (line != null)
                     {
-                        content += "\r\n" + line1;
-                        line1 = sr.ReadLine();
+                        content += "\r\n" + line;
+                        line = sr.ReadLine();
 
 
                     }

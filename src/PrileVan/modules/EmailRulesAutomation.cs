@@ -161,9 +161,9 @@ namespace PrileVan.modules
 		{
 			List<string> fileNames = new List<string>();
 
-			foreach (string storedElementKey in guidList)
+			foreach (string diagramGuid in guidList)
 			{
-				fileNames.Add(oSLCManager.GetImageFromDiagramImage(storedElementKey, connection));
+				fileNames.Add(oSLCManager.GetImageFromDiagramImage(diagramGuid, connection));
 			}
 
 			return fileNames;

@@ -328,7 +328,7 @@ namespace PrileVan.modules
             _cm.logger.log("DEBUG", " Start LoginUsersListFormEntraId");
             List<String> EntraIdUsersLoginList = new List<string>();
 
-            if (EntraIdUserList == null || EntraIdUserList == null || !EntraIdUserList.Any())
+            if (EntraIdUserList == null || !EntraIdUserList.Any())
             {
                 _cm.logger.log("ERROR", "The Entra ID object is null or does not contain users in the 'Users' list.");
                 return EntraIdUsersLoginList;
